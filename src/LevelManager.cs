@@ -35,7 +35,7 @@ public class LevelManager : MonoBehaviour
 		GameObject	cam = Utils.GetActiveCamera();
 		if (cam == null)
 			return ;
-		if (GameManager.GetGameState() != GameManager.GameState.Normal)
+		if (GameManager.GetGameState() != GameManager.GameState.Game)
 			return ;
 		GameObject[]	zones = GameObject.FindGameObjectsWithTag("Zone");
 		inZone = string.Empty;

@@ -1179,6 +1179,7 @@ public class MainCharacterControl : MonoBehaviour {
   private void Climb (float vertical, float horizontal, bool jump) {
     Vector3 modifier = new Vector3 (0f, 0f, 0f);
     float tolerance = controller.radius;
+    float radius = controller.radius;
 		
     // Check climbForce
     SaveData.hero.climbForce -= Time.deltaTime;
@@ -2247,7 +2248,7 @@ public class MainCharacterControl : MonoBehaviour {
   }
 
   void Update () {
-    if (GameManager.GetGameState () != GameManager.GameState.Play) {
+    if (GameManager.GetGameState () != GameManager.GameState.Game) {
       return;
     }
     
@@ -2331,11 +2332,11 @@ public class MainCharacterControl : MonoBehaviour {
       controlManager = ControlManager.Get ();
     }
     // During cutscenes movement and camera are left entirely to other scripts.
-    if (GameManager.GetGameState () == GameManager.GameState.Play && GameManager.GetInGameState () == GameManager.InGameState.Cutscene) {
+    if (GameManager.GetGameState () == GameManager.GameState.Game && GameManager.GetInGameState () == GameManager.InGameState.Cutscene) {
       return;
     }
     // Outside play, Move still runs with zero input so gravity and state changes continue.
-    if (GameManager.GetGameState () != GameManager.GameState.Play || !enableInput) {
+    if (GameManager.GetGameState () != GameManager.GameState.Game || !enableInput) {
       Move (0f, 0f, 0f, 0f, false);
       mainCamera.GetComponent<MouseCameraControl> ().UpdateCamera ();
       return;
@@ -2424,7 +2425,7 @@ public class MainCharacterControl : MonoBehaviour {
   // Collisions with scene objects
   private void OnTriggerStay (Collider other) {
     // Contextual actions exist only in run state; any other state clears them on each stay event.
-    if (state != State.Run || GameManager.GetGameState () != GameManager.GameState.Play || !enableAct) {
+    if (state != State.Run || GameManager.GetGameState () != GameManager.GameState.Game || !enableAct) {
       action = Action.None;
     } else if (other.tag == "SavePoint") {
       action = Action.Save;

@@ -71,7 +71,7 @@ public class MasterManager : MonoBehaviour
 		masterVolume = FadeScreenManager.Get ().GetFactor () * volume;
 
 
-		if (GameManager.GetGameState () == GameManager.GameState.Play)
+		if (GameManager.GetGameState () == GameManager.GameState.Game)
 			SaveData.playedTime += Time.deltaTime;
 
 		if (GameManager.GetGameState () == GameManager.GameState.Loading || FadeScreenManager.Get().GetFactor() < 1.0f)
@@ -135,7 +135,7 @@ public class MasterManager : MonoBehaviour
 		if (Input.GetKeyDown (KeyCode.Escape))
 		{
 			//Menu in game
-			if(GameManager.GetGameState() == GameManager.GameState.Play && GameManager.GetInGameState() != GameManager.InGameState.LinkMenu)
+			if(GameManager.GetGameState() == GameManager.GameState.Game && GameManager.GetInGameState() != GameManager.InGameState.LinkMenu)
 				MenuManager.Get().RunInGameMenu();
 			//Retour au jeu
 			else if(GameManager.GetGameState() == GameManager.GameState.Menu && MenuManager.Get().GetState() != MenuManager.MenuState.Main)

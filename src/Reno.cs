@@ -26,7 +26,7 @@ public class Reno : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		if (GameManager.GetInGameState() != INGAMESTATE.Playing)
+		if (GameManager.GetInGameState() != GameManager.InGameState.Play)
 			return;
 		
 		if (!player)

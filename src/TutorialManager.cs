@@ -94,7 +94,7 @@ public class TutorialManager : MonoBehaviour {
 	/// than 2 s without a break, and the timer resets when the view is lost.
 	/// </summary>
 	void TutorialSee(){
-		if (GameManager.GetInGameState () == GameManager.InGameState.Gameplay) {
+		if (GameManager.GetInGameState () == GameManager.InGameState.Play) {
 			playerControl.enableMove = false;
 			playerControl.enableJump = false;
 			playerControl.enableAct = false;
@@ -111,7 +111,7 @@ public class TutorialManager : MonoBehaviour {
 	}
 
 	void TutorialRunStraight(){
-		if (GameManager.GetInGameState () == GameManager.InGameState.Gameplay) {
+		if (GameManager.GetInGameState () == GameManager.InGameState.Play) {
 			playerControl.enableHorizontalMove = true;
 			playerControl.enableJump = false;
 			playerControl.enableAct = false;
@@ -124,7 +124,7 @@ public class TutorialManager : MonoBehaviour {
 	}
 
 	void TutorialRunAndSee(){
-		if (GameManager.GetInGameState () == GameManager.InGameState.Gameplay) {
+		if (GameManager.GetInGameState () == GameManager.InGameState.Play) {
 			playerControl.enableJump = false;
 			playerControl.enableAct = false;
 			// Losing sight of the instructor at any point fails the step, except while a level or
@@ -140,7 +140,7 @@ public class TutorialManager : MonoBehaviour {
 	}
 
 	void TutorialClimb(){
-		if (GameManager.GetInGameState () == GameManager.InGameState.Gameplay) {
+		if (GameManager.GetInGameState () == GameManager.InGameState.Play) {
 			playerControl.enableAct = false;
 			if (Vector3.Distance (player.transform.position, target.position) < 1.5f 
 			    && !SaveLoadManager.isLoading) {
@@ -150,7 +150,7 @@ public class TutorialManager : MonoBehaviour {
 	}
 
 	void TutorialSlingshot(){
-		if (GameManager.GetGameState () == GameManager.State.Gameplay && GameManager.GetInGameState () == GameManager.InGameState.Gameplay) {
+		if (GameManager.GetGameState () == GameManager.GameState.Game && GameManager.GetInGameState () == GameManager.InGameState.Play) {
 			// The step fails if the guard starts tracking. keepCalm is restored in both outcomes.
 			if ( bob.GetComponent<ia>().GetState () == ia.State.Track){
 				MasterManager.GetDialogPlayer ().Play ("tutoSlingshotFailed");
@@ -164,7 +164,7 @@ public class TutorialManager : MonoBehaviour {
 	}
 
 	void TutorialBo(){
-		if (GameManager.GetGameState () == GameManager.State.Gameplay && GameManager.GetInGameState () == GameManager.InGameState.Gameplay) {
+		if (GameManager.GetGameState () == GameManager.GameState.Game && GameManager.GetInGameState () == GameManager.InGameState.Play) {
 			// The guard must stay asleep for more than 2 s in a row. The timer resets on waking.
 			if (bob.GetComponent<ia> ().GetState () == ia.State.Sleep) {
 				timer += Time.deltaTime;
