@@ -25,6 +25,36 @@ static class World
 		Engine.Start("titleMenu");
 	}
 
+	/// <summary>
+	/// A level of the test's own: the master manager (and so every manager) and what build makes,
+	/// loaded as the first level, in English.
+	/// </summary>
+	public static void Level (System.Action build)
+	{
+		Reset();
+		PlayerPrefs.SetInt("Language", 1);
+		SaveData.Clear();
+		Engine.RegisterScene("titleMenu", () => MasterManager.Get());
+		Engine.RegisterScene("testLevel", () => {
+			MasterManager.Get();
+			build();
+		});
+		Engine.Start("testLevel");
+	}
+
+	public static GameObject Box (string name, Vector3 center, Vector3 size)
+	{
+		GameObject box = new GameObject(name);
+		box.transform.position = center;
+		box.AddComponent<BoxCollider>().size = size;
+		return box;
+	}
+
+	public static GameObject Hero (Vector3 at)
+	{
+		return (GameObject)Object.Instantiate(Resources.Load("Prefabs/Characters/Hero/heroRoot"), at, Quaternion.identity);
+	}
+
 	/// <summary>The first line of the screen that shows the text.</summary>
 	public static string Line (string text)
 	{

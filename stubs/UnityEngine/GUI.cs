@@ -425,7 +425,9 @@ namespace UnityEngine
 
 		static bool SameWidget(Entry a, Entry b)
 		{
-			return a.kind == b.kind && a.isTexture == b.isTexture && a.on == b.on && a.text == b.text;
+			// Only copies within a couple of pixels of each other are one widget.
+			return a.kind == b.kind && a.isTexture == b.isTexture && a.on == b.on && a.text == b.text
+				&& Math.Abs(a.x - b.x) <= 2f && Math.Abs(a.y - b.y) <= 2f;
 		}
 
 		static string Num(float v)

@@ -88,7 +88,7 @@ namespace UnityEngine
 		// World axis-aligned box around the collider.
 		public Bounds bounds {
 			get {
-				Shape s;
+				PhysicsShape s;
 				if (!GetShape(out s))
 					return new Bounds(transform.position, Vector3.zero);
 				Vector3 min, max;
@@ -104,9 +104,9 @@ namespace UnityEngine
 		}
 
 		// The world shape of this collider; false when it has none.
-		internal virtual bool GetShape(out Shape shape)
+		internal virtual bool GetShape(out PhysicsShape shape)
 		{
-			shape = new Shape();
+			shape = new PhysicsShape();
 			return false;
 		}
 
@@ -131,9 +131,9 @@ namespace UnityEngine
 		public Vector3 center = Vector3.zero;
 		public Vector3 size = Vector3.one;
 
-		internal override bool GetShape(out Shape shape)
+		internal override bool GetShape(out PhysicsShape shape)
 		{
-			shape = Shape.Box(transform, center, size);
+			shape = PhysicsShape.Box(transform, center, size);
 			return true;
 		}
 	}
@@ -141,9 +141,9 @@ namespace UnityEngine
 	// Stands for the object's mesh by its scaled unit box.
 	public class MeshCollider : Collider
 	{
-		internal override bool GetShape(out Shape shape)
+		internal override bool GetShape(out PhysicsShape shape)
 		{
-			shape = Shape.Box(transform, Vector3.zero, Vector3.one);
+			shape = PhysicsShape.Box(transform, Vector3.zero, Vector3.one);
 			return true;
 		}
 	}
@@ -166,7 +166,7 @@ namespace UnityEngine
 		// Gap kept between the capsule and what it touches after a move.
 		const float Skin = 0.002f;
 
-		internal override bool GetShape(out Shape shape)
+		internal override bool GetShape(out PhysicsShape shape)
 		{
 			shape = CapsuleAt(transform.position);
 			return true;
@@ -177,17 +177,17 @@ namespace UnityEngine
 			return Mathf.Max(height * 0.5f - radius, 0f);
 		}
 
-		Shape CapsuleAt(Vector3 position)
+		PhysicsShape CapsuleAt(Vector3 position)
 		{
 			Vector3 c = position + center;
 			float half = HalfSegment();
-			return Shape.Capsule(c - Vector3.up * half, c + Vector3.up * half, radius);
+			return PhysicsShape.Capsule(c - Vector3.up * half, c + Vector3.up * half, radius);
 		}
 
 		struct Obstacle
 		{
 			public Collider collider;
-			public Shape shape;
+			public PhysicsShape shape;
 		}
 
 		struct MoveResult
@@ -202,28 +202,28 @@ namespace UnityEngine
 
 		public CollisionFlags Move(Vector3 motion)
 		{
-			if (!enabled || !TakesPart())
+			if (!enabled || !TakesPart() || float.IsNaN(motion.x + motion.y + motion.z) || float.IsInfinity(motion.x + motion.y + motion.z))
 				return CollisionFlags.None;
 			Vector3 start = transform.position;
 
 			// Everything the capsule could touch during this move.
 			float reach = motion.magnitude + stepOffset * 2f + 0.1f;
-			Shape startShape = CapsuleAt(start);
+			PhysicsShape startShape = CapsuleAt(start);
 			Vector3 rmin, rmax;
 			startShape.Aabb(out rmin, out rmax);
 			Vector3 grow = new Vector3(reach, reach, reach);
 			rmin -= grow;
 			rmax += grow;
 			List<Obstacle> obstacles = new List<Obstacle>();
-			foreach (Collider c in Physics.Snapshot()) {
+			foreach (Collider c in Physics.Alive()) {
 				if (c == this || c.isTrigger || !c.TakesPart() || Physics.IsIgnored(this, c) || IsOwnPart(c))
 					continue;
-				Shape s;
+				PhysicsShape s;
 				if (!c.GetShape(out s))
 					continue;
 				Vector3 smin, smax;
 				s.Aabb(out smin, out smax);
-				if (!Geometry.AabbOverlap(rmin, rmax, smin, smax))
+				if (!PhysicsGeometry.AabbOverlap(rmin, rmax, smin, smax))
 					continue;
 				Obstacle o;
 				o.collider = c;
@@ -369,13 +369,13 @@ namespace UnityEngine
 		// Moves the capsule (at pos) along dir by up to len; the first obstacle that stops it.
 		bool Sweep(List<Obstacle> obstacles, Vector3 pos, Vector3 dir, float len, out float tHit, out int index, out Vector3 point, out Vector3 normal)
 		{
-			Shape me = CapsuleAt(pos);
+			PhysicsShape me = CapsuleAt(pos);
 			tHit = float.PositiveInfinity;
 			index = -1;
 			for (int i = 0; i < obstacles.Count; i++) {
-				Shape s = obstacles[i].shape;
+				PhysicsShape s = obstacles[i].shape;
 				float t;
-				if (Geometry.Sweep(ref s, me.a, me.b, me.r, dir, len, Skin, true, out t) && t < tHit) {
+				if (PhysicsGeometry.Sweep(ref s, me.a, me.b, me.r, dir, len, Skin, true, out t) && t < tHit) {
 					tHit = t;
 					index = i;
 				}
@@ -386,8 +386,8 @@ namespace UnityEngine
 				normal = Vector3.zero;
 				return false;
 			}
-			Shape hitShape = obstacles[index].shape;
-			Geometry.Contact(ref hitShape, me.a + dir * tHit, me.b + dir * tHit, out point, out normal);
+			PhysicsShape hitShape = obstacles[index].shape;
+			PhysicsGeometry.Contact(ref hitShape, me.a + dir * tHit, me.b + dir * tHit, out point, out normal);
 			return true;
 		}
 	}
@@ -427,8 +427,14 @@ namespace UnityEngine
 		// while scripts add or destroy colliders).
 		internal static List<Collider> Snapshot()
 		{
+			return new List<Collider>(Alive());
+		}
+
+		// The registry itself, dead colliders dropped; for queries that run no script code.
+		internal static List<Collider> Alive()
+		{
 			s_Colliders.RemoveAll(c => c.IsDead());
-			return new List<Collider>(s_Colliders);
+			return s_Colliders;
 		}
 
 		static long PairKey(Collider a, Collider b)
@@ -496,10 +502,10 @@ namespace UnityEngine
 			Vector3 dir = direction / dl;
 			bool found = false;
 			float best = distance;
-			foreach (Collider c in Snapshot()) {
+			foreach (Collider c in Alive()) {
 				if (c.isTrigger || !c.TakesPart() || !InMask(c, layerMask))
 					continue;
-				Shape s;
+				PhysicsShape s;
 				if (!c.GetShape(out s))
 					continue;
 				float t;
@@ -521,19 +527,19 @@ namespace UnityEngine
 
 		public static bool CheckCapsule(Vector3 start, Vector3 end, float radius, int layermask = DefaultRaycastLayers)
 		{
-			foreach (Collider c in Snapshot()) {
+			foreach (Collider c in Alive()) {
 				if (c.isTrigger || !c.TakesPart() || !InMask(c, layermask))
 					continue;
-				Shape s;
+				PhysicsShape s;
 				if (!c.GetShape(out s))
 					continue;
 				Vector3 smin, smax;
 				s.Aabb(out smin, out smax);
-				if (!Geometry.AabbOverlap(Vector3.Min(start, end) - Vector3.one * radius, Vector3.Max(start, end) + Vector3.one * radius, smin, smax))
+				if (!PhysicsGeometry.AabbOverlap(Vector3.Min(start, end) - Vector3.one * radius, Vector3.Max(start, end) + Vector3.one * radius, smin, smax))
 					continue;
 				float sBest;
 				// Just touching does not count.
-				if (Geometry.SegmentDistance(ref s, start, end, out sBest) < radius - 1e-5f)
+				if (PhysicsGeometry.SegmentDistance(ref s, start, end, out sBest) < radius - 1e-5f)
 					return true;
 			}
 			return false;
@@ -548,16 +554,16 @@ namespace UnityEngine
 			Vector3 dir = direction / dl;
 			bool found = false;
 			float best = distance;
-			Shape bestShape = new Shape();
-			foreach (Collider c in Snapshot()) {
+			PhysicsShape bestShape = new PhysicsShape();
+			foreach (Collider c in Alive()) {
 				if (c.isTrigger || !c.TakesPart() || !InMask(c, layerMask))
 					continue;
-				Shape s;
+				PhysicsShape s;
 				if (!c.GetShape(out s))
 					continue;
 				float t;
 				// Colliders already overlapping the capsule at the start are not reported.
-				if (Geometry.Sweep(ref s, point1, point2, radius, dir, best, 0f, false, out t) && (!found || t < best)) {
+				if (PhysicsGeometry.Sweep(ref s, point1, point2, radius, dir, best, 0f, false, out t) && (!found || t < best)) {
 					found = true;
 					best = t;
 					bestShape = s;
@@ -567,7 +573,7 @@ namespace UnityEngine
 			if (!found)
 				return false;
 			Vector3 p, n;
-			Geometry.Contact(ref bestShape, point1 + dir * best, point2 + dir * best, out p, out n);
+			PhysicsGeometry.Contact(ref bestShape, point1 + dir * best, point2 + dir * best, out p, out n);
 			hitInfo.point = p;
 			hitInfo.normal = n;
 			hitInfo.distance = best;
@@ -578,10 +584,10 @@ namespace UnityEngine
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
 		{
 			List<Collider> found = new List<Collider>();
-			foreach (Collider c in Snapshot()) {
+			foreach (Collider c in Alive()) {
 				if (!c.TakesPart() || !InMask(c, layerMask))
 					continue;
-				Shape s;
+				PhysicsShape s;
 				if (!c.GetShape(out s))
 					continue;
 				if (s.Sd(position) <= radius)
@@ -606,12 +612,12 @@ namespace UnityEngine
 		{
 			List<Collider> all = Snapshot();
 			List<Collider> live = new List<Collider>();
-			List<Shape> shapes = new List<Shape>();
+			List<PhysicsShape> shapes = new List<PhysicsShape>();
 			List<bool> moving = new List<bool>();
 			List<Vector3> mins = new List<Vector3>();
 			List<Vector3> maxs = new List<Vector3>();
 			foreach (Collider c in all) {
-				Shape s;
+				PhysicsShape s;
 				if (!c.TakesPart() || !c.GetShape(out s))
 					continue;
 				Vector3 min, max;
@@ -639,10 +645,10 @@ namespace UnityEngine
 					long key = PairKey(a, b);
 					if (seen.Contains(key))
 						continue;
-					if (!Geometry.AabbOverlap(mins[i], maxs[i], mins[j], maxs[j]))
+					if (!PhysicsGeometry.AabbOverlap(mins[i], maxs[i], mins[j], maxs[j]))
 						continue;
-					Shape sa = shapes[i], sb = shapes[j];
-					if (!Geometry.Overlap(ref sa, ref sb))
+					PhysicsShape sa = shapes[i], sb = shapes[j];
+					if (!PhysicsGeometry.Overlap(ref sa, ref sb))
 						continue;
 					seen.Add(key);
 					TriggerPair p = new TriggerPair();
@@ -693,7 +699,7 @@ namespace UnityEngine
 	// ---------------------------------------------------------------- geometry
 
 	// A collider's world shape: an oriented box or a capsule (segment a-b grown by r).
-	internal struct Shape
+	internal struct PhysicsShape
 	{
 		internal bool capsule;
 		// Box: center, unit axes, half extents.
@@ -702,9 +708,9 @@ namespace UnityEngine
 		internal Vector3 a, b;
 		internal float r;
 
-		internal static Shape Box(Transform t, Vector3 center, Vector3 size)
+		internal static PhysicsShape Box(Transform t, Vector3 center, Vector3 size)
 		{
-			Shape s = new Shape();
+			PhysicsShape s = new PhysicsShape();
 			Quaternion q = t.rotation;
 			Vector3 ls = t.lossyScale;
 			s.c = t.TransformPoint(center);
@@ -715,9 +721,9 @@ namespace UnityEngine
 			return s;
 		}
 
-		internal static Shape Capsule(Vector3 a, Vector3 b, float r)
+		internal static PhysicsShape Capsule(Vector3 a, Vector3 b, float r)
 		{
-			Shape s = new Shape();
+			PhysicsShape s = new PhysicsShape();
 			s.capsule = true;
 			s.a = a;
 			s.b = b;
@@ -748,16 +754,32 @@ namespace UnityEngine
 		// Signed distance from p to the surface (negative inside).
 		internal float Sd(Vector3 p)
 		{
-			if (capsule)
-				return (p - ClosestOnSegment(p)).magnitude - r;
-			Vector3 d = p - c;
-			float qx = Mathf.Abs(Vector3.Dot(d, ax)) - h.x;
-			float qy = Mathf.Abs(Vector3.Dot(d, ay)) - h.y;
-			float qz = Mathf.Abs(Vector3.Dot(d, az)) - h.z;
+			return Sd(p.x, p.y, p.z);
+		}
+
+		// Plain float arithmetic: the sweeps call this thousands of times per move.
+		internal float Sd(float px, float py, float pz)
+		{
+			if (capsule) {
+				float abx = b.x - a.x, aby = b.y - a.y, abz = b.z - a.z;
+				float l2 = abx * abx + aby * aby + abz * abz;
+				float t = 0f;
+				if (l2 >= 1e-12f) {
+					t = ((px - a.x) * abx + (py - a.y) * aby + (pz - a.z) * abz) / l2;
+					t = t < 0f ? 0f : (t > 1f ? 1f : t);
+				}
+				float dx = px - a.x - abx * t, dy = py - a.y - aby * t, dz = pz - a.z - abz * t;
+				return System.MathF.Sqrt(dx * dx + dy * dy + dz * dz) - r;
+			}
+			float rx = px - c.x, ry = py - c.y, rz = pz - c.z;
+			float qx = System.MathF.Abs(rx * ax.x + ry * ax.y + rz * ax.z) - h.x;
+			float qy = System.MathF.Abs(rx * ay.x + ry * ay.y + rz * ay.z) - h.y;
+			float qz = System.MathF.Abs(rx * az.x + ry * az.y + rz * az.z) - h.z;
 			float ox = qx > 0f ? qx : 0f, oy = qy > 0f ? qy : 0f, oz = qz > 0f ? qz : 0f;
-			float outside = Mathf.Sqrt(ox * ox + oy * oy + oz * oz);
-			float inside = Mathf.Min(Mathf.Max(qx, Mathf.Max(qy, qz)), 0f);
-			return outside + inside;
+			float m = qx > qy ? qx : qy;
+			if (qz > m)
+				m = qz;
+			return System.MathF.Sqrt(ox * ox + oy * oy + oz * oz) + (m < 0f ? m : 0f);
 		}
 
 		// The surface point nearest p, and the outward normal there (towards p).
@@ -920,7 +942,7 @@ namespace UnityEngine
 		}
 	}
 
-	internal static class Geometry
+	internal static class PhysicsGeometry
 	{
 		const float Golden = 0.618034f;
 
@@ -931,34 +953,39 @@ namespace UnityEngine
 
 		// Smallest signed distance from the segment p0-p1 to the shape; sBest is where along the
 		// segment (0..1). The distance is convex along the segment, so a golden-section search finds it.
-		internal static float SegmentDistance(ref Shape s, Vector3 p0, Vector3 p1, out float sBest)
+		internal static float SegmentDistance(ref PhysicsShape s, Vector3 p0, Vector3 p1, out float sBest)
 		{
-			Vector3 dp = p1 - p0;
-			if (dp.sqrMagnitude < 1e-12f) {
+			return SegmentDistance(ref s, p0.x, p0.y, p0.z, p1.x - p0.x, p1.y - p0.y, p1.z - p0.z, out sBest);
+		}
+
+		// The same for the segment from (x, y, z) along (dx, dy, dz), in plain floats.
+		static float SegmentDistance(ref PhysicsShape s, float x, float y, float z, float dx, float dy, float dz, out float sBest)
+		{
+			if (dx * dx + dy * dy + dz * dz < 1e-12f) {
 				sBest = 0f;
-				return s.Sd(p0);
+				return s.Sd(x, y, z);
 			}
 			float lo = 0f, hi = 1f;
 			float x1 = hi - Golden * (hi - lo), x2 = lo + Golden * (hi - lo);
-			float f1 = s.Sd(p0 + dp * x1), f2 = s.Sd(p0 + dp * x2);
-			for (int i = 0; i < 34; i++) {
+			float f1 = s.Sd(x + dx * x1, y + dy * x1, z + dz * x1), f2 = s.Sd(x + dx * x2, y + dy * x2, z + dz * x2);
+			for (int i = 0; i < 24; i++) {
 				if (f1 <= f2) {
 					hi = x2;
 					x2 = x1;
 					f2 = f1;
 					x1 = hi - Golden * (hi - lo);
-					f1 = s.Sd(p0 + dp * x1);
+					f1 = s.Sd(x + dx * x1, y + dy * x1, z + dz * x1);
 				} else {
 					lo = x1;
 					x1 = x2;
 					f1 = f2;
 					x2 = lo + Golden * (hi - lo);
-					f2 = s.Sd(p0 + dp * x2);
+					f2 = s.Sd(x + dx * x2, y + dy * x2, z + dz * x2);
 				}
 			}
 			sBest = (lo + hi) * 0.5f;
-			float best = s.Sd(p0 + dp * sBest);
-			float f0 = s.Sd(p0), fe = s.Sd(p1);
+			float best = s.Sd(x + dx * sBest, y + dy * sBest, z + dz * sBest);
+			float f0 = s.Sd(x, y, z), fe = s.Sd(x + dx, y + dy, z + dz);
 			if (f0 < best - 1e-6f) {
 				best = f0;
 				sBest = 0f;
@@ -971,27 +998,27 @@ namespace UnityEngine
 		}
 
 		// Gap between the capsule (a-b, radius r) moved by t along dir and the shape.
-		static float Gap(ref Shape s, Vector3 a, Vector3 b, float r, Vector3 dir, float t)
+		static float Gap(ref PhysicsShape s, Vector3 a, Vector3 b, float r, Vector3 dir, float t)
 		{
 			float sb;
-			Vector3 off = dir * t;
-			return SegmentDistance(ref s, a + off, b + off, out sb) - r;
+			return SegmentDistance(ref s, a.x + dir.x * t, a.y + dir.y * t, a.z + dir.z * t, b.x - a.x, b.y - a.y, b.z - a.z, out sb) - r;
 		}
 
 		// Sweeps the capsule along dir (normalised) up to len and gives how far it goes before its
 		// gap to the shape falls to skin. Controller mode (touching): a capsule already within skin
 		// of the shape is stopped at once if the motion closes in on it, else passes. Cast mode: a
 		// shape already overlapping at the start is not reported.
-		internal static bool Sweep(ref Shape s, Vector3 a, Vector3 b, float r, Vector3 dir, float len, float skin, bool touching, out float tHit)
+		internal static bool Sweep(ref PhysicsShape s, Vector3 a, Vector3 b, float r, Vector3 dir, float len, float skin, bool touching, out float tHit)
 		{
 			tHit = 0f;
 			const float Tol = 0.001f;
 			float d0 = Gap(ref s, a, b, r, dir, 0f);
 			if (touching) {
 				if (d0 <= skin + Tol) {
-					const float Delta = 0.01f;
-					float slope = (Gap(ref s, a, b, r, dir, Delta) - d0) / Delta;
-					return slope < -0.02f;
+					// Already touching: stopped only when moving against the contact normal.
+					Vector3 point, normal;
+					Contact(ref s, a, b, out point, out normal);
+					return Vector3.Dot(dir, normal) < -1e-3f;
 				}
 			} else if (d0 <= 0f) {
 				return false;
@@ -1004,7 +1031,7 @@ namespace UnityEngine
 			float lo = 0f, hi = len;
 			float x1 = hi - Golden * (hi - lo), x2 = lo + Golden * (hi - lo);
 			float f1 = Gap(ref s, a, b, r, dir, x1), f2 = Gap(ref s, a, b, r, dir, x2);
-			for (int i = 0; i < 34; i++) {
+			for (int i = 0; i < 26; i++) {
 				if (f1 <= f2) {
 					hi = x2;
 					x2 = x1;
@@ -1029,7 +1056,7 @@ namespace UnityEngine
 			if (dm > skin)
 				return false;
 			float blo = 0f, bhi = tm;
-			for (int i = 0; i < 30; i++) {
+			for (int i = 0; i < 22; i++) {
 				float mid = (blo + bhi) * 0.5f;
 				if (Gap(ref s, a, b, r, dir, mid) > skin)
 					blo = mid;
@@ -1042,7 +1069,7 @@ namespace UnityEngine
 
 		// Contact between the capsule axis a-b and the shape: the point on the shape's surface and
 		// the normal there facing the capsule.
-		internal static void Contact(ref Shape s, Vector3 a, Vector3 b, out Vector3 point, out Vector3 normal)
+		internal static void Contact(ref PhysicsShape s, Vector3 a, Vector3 b, out Vector3 point, out Vector3 normal)
 		{
 			float sb;
 			SegmentDistance(ref s, a, b, out sb);
@@ -1050,7 +1077,7 @@ namespace UnityEngine
 			s.Closest(p, out point, out normal);
 		}
 
-		internal static bool Overlap(ref Shape x, ref Shape y)
+		internal static bool Overlap(ref PhysicsShape x, ref PhysicsShape y)
 		{
 			float sb;
 			if (x.capsule)
@@ -1061,7 +1088,7 @@ namespace UnityEngine
 		}
 
 		// Separating-axis test of two oriented boxes.
-		static bool BoxesOverlap(ref Shape x, ref Shape y)
+		static bool BoxesOverlap(ref PhysicsShape x, ref PhysicsShape y)
 		{
 			Vector3 d = y.c - x.c;
 			for (int i = 0; i < 3; i++) {
@@ -1078,12 +1105,12 @@ namespace UnityEngine
 			return true;
 		}
 
-		static float Radius(ref Shape s, Vector3 axis)
+		static float Radius(ref PhysicsShape s, Vector3 axis)
 		{
 			return s.h.x * Mathf.Abs(Vector3.Dot(s.ax, axis)) + s.h.y * Mathf.Abs(Vector3.Dot(s.ay, axis)) + s.h.z * Mathf.Abs(Vector3.Dot(s.az, axis));
 		}
 
-		static bool Separated(ref Shape x, ref Shape y, Vector3 d, Vector3 axis)
+		static bool Separated(ref PhysicsShape x, ref PhysicsShape y, Vector3 d, Vector3 axis)
 		{
 			return Mathf.Abs(Vector3.Dot(d, axis)) > Radius(ref x, axis) + Radius(ref y, axis);
 		}
