@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Plays one dialog at a time: puts the game in the dialog state, shows the line, moves on with
 /// Fire1 or a click on the text box, waits for a choice on lines with answers, and at the end
-/// records the dialog in SaveData.dialogs, adds its story keys, returns to play and hands the
+/// records the dialog in SaveData.dialogs, adds its story key, returns to play and hands the
 /// dialog to the callback. Speakers and texts are keys of Resources "Texts/dialogsLocalization".
 /// </summary>
 public class DialogPlayer : MonoBehaviour
@@ -26,10 +26,6 @@ public class DialogPlayer : MonoBehaviour
 	// belongs to that press (a mouse click is seen both as Fire1 and as a click on the box)
 	// and does not move on a second time.
 	bool fireHeld;
-	// Set when Fire1 passed the last line during Update; the end is applied in LateUpdate so
-	// that a script reading the same Fire1 press later in this frame still sees the dialog
-	// state and does not start the dialog again.
-	bool finishing;
 
 	/// <summary>
 	/// Plays the dialog named by dialogKey.
@@ -53,28 +49,17 @@ public class DialogPlayer : MonoBehaviour
 		if (dialog != null)
 			return;
 
-		if (string.IsNullOrEmpty(key))
+		dialog = Dialog.Get(key);
+		if (dialog == null)
 		{
-			Debug.Log("DialogPlayer on " + name + ": no dialog key, nothing played");
-			return;
-		}
-
-		Dialog found = Dialog.Get(key);
-		if (found == null)
-		{
-			Debug.Log("DialogPlayer on " + name + ": unknown dialog " + key + ", nothing played");
+			Debug.Log("DialogPlayer on " + name + ": no dialog \"" + key + "\", nothing played");
 			return;
 		}
 
 		Debug.Log("DialogPlayer plays " + key);
-		dialog = found;
 		startFrame = Time.frameCount;
-		fireHeld = Input.GetButtonDown("Fire1") || Input.GetButton("Fire1");
-		finishing = false;
+		fireHeld = Input.GetButton("Fire1");
 		GameManager.SetDialogInGameState(pause);
-
-		if (dialog.IsOver())
-			Finish();
 	}
 
 	/// <summary>
@@ -85,11 +70,6 @@ public class DialogPlayer : MonoBehaviour
 		return dialog ?? noDialog;
 	}
 
-	public bool IsPlaying()
-	{
-		return dialog != null;
-	}
-
 	/// <summary>
 	/// The function called with each dialog this player finishes; replaces the previous one.
 	/// </summary>
@@ -98,78 +78,38 @@ public class DialogPlayer : MonoBehaviour
 		callback = f;
 	}
 
-	/// <summary>
-	/// Moves to the next line, as Fire1 does. Does nothing while the line waits for an answer.
-	/// </summary>
-	public void Next()
+	// Moves to the next line; after the last one, ends the dialog.
+	void Next()
 	{
-		if (dialog == null || finishing || dialog.GetAnswersCount() > 0)
+		dialog.current++;
+		if (dialog.current < dialog.lines.Count)
 			return;
-		if (!dialog.Next())
-			Finish();
+
+		// Cleared first, so the callback may start another dialog.
+		Dialog done = dialog;
+		dialog = null;
+
+		SaveData.dialogs[done.key] = "played";
+		AddStory(done.story);
+		GameManager.SetPlayInGameState();
+		if (callback != null)
+			callback(done);
 	}
 
-	/// <summary>
-	/// Chooses an answer of the line shown: adds its story key and moves on.
-	/// </summary>
-	public void Answer(int index)
-	{
-		if (dialog == null || finishing)
-			return;
-		Dialog.DialogAnswer answer = dialog.GetAnswer(index);
-		if (answer == null)
-			return;
-
-		AddStory(answer.story);
-		if (!dialog.Next())
-			Finish();
-	}
-
-	/// <summary>
-	/// The text of a localization key of the dialog data, in the language chosen now.
-	/// </summary>
-	public static string Localize(string key)
+	static string Localize(string key)
 	{
 		if (texts == null)
 		{
 			texts = new Localization();
-			TextAsset asset = Resources.Load("Texts/dialogsLocalization") as TextAsset;
-			if (asset != null)
-				texts.LoadFromString(asset.text);
-			else
-				Debug.Log("DialogPlayer: no Texts/dialogsLocalization, keys are shown");
+			texts.LoadFromString(((TextAsset)Resources.Load("Texts/dialogsLocalization")).text);
 		}
 		return texts.GetLine(key);
 	}
 
 	static void AddStory(string key)
 	{
-		if (!string.IsNullOrEmpty(key) && !SaveData.story.ContainsKey(key))
+		if (key != string.Empty && !SaveData.story.ContainsKey(key))
 			SaveData.story.Add(key, string.Empty);
-	}
-
-	void Finish()
-	{
-		// Cleared first, so the callback may start another dialog.
-		Dialog done = dialog;
-		dialog = null;
-		finishing = false;
-
-		SaveData.dialogs[done.GetKey()] = "played";
-		foreach (string key in done.GetStoryKeys())
-			AddStory(key);
-		GameManager.SetPlayInGameState();
-
-		if (callback != null)
-		{
-			// A callback whose owner has been destroyed (e.g. the tutorial's manager after its
-			// level was left) is dropped instead of being called on a dead object.
-			UnityEngine.Object owner = callback.Target as UnityEngine.Object;
-			if (callback.Target is UnityEngine.Object && owner == null)
-				callback = null;
-			else
-				callback(done);
-		}
 	}
 
 	// Menus and loading screens cover the dialog: it is neither shown nor advanced then.
@@ -178,9 +118,11 @@ public class DialogPlayer : MonoBehaviour
 		return GameManager.GetGameState() == GameManager.GameState.Game;
 	}
 
-	void Update()
+	// Fire1 moves on here, after every Update: a script reading the same press later in the
+	// frame (the hero's action button) still sees the dialog state and does not start it again.
+	void LateUpdate()
 	{
-		if (dialog == null || finishing)
+		if (dialog == null)
 			return;
 
 		bool pressed = Input.GetButtonDown("Fire1");
@@ -189,31 +131,18 @@ public class DialogPlayer : MonoBehaviour
 		else if (!Input.GetButton("Fire1") && !Input.GetButtonUp("Fire1"))
 			fireHeld = false;
 
-		if (!pressed || Time.frameCount == startFrame || !Shown() || dialog.GetAnswersCount() > 0)
-			return;
-
-		if (!dialog.Next())
-			finishing = true;
-	}
-
-	void LateUpdate()
-	{
-		if (finishing)
-			Finish();
+		if (pressed && Time.frameCount != startFrame && Shown() && dialog.GetAnswersCount() == 0)
+			Next();
 	}
 
 	void OnGUI()
 	{
-		if (dialog == null || finishing || !Shown())
+		if (dialog == null || !Shown())
 			return;
 
-		GameObject master = GameObject.FindGameObjectWithTag("MasterManager");
-		if (master)
-		{
-			MasterManager masterManager = master.GetComponent<MasterManager>();
-			if (masterManager && masterManager.skin)
-				GUI.skin = masterManager.skin;
-		}
+		MasterManager masterManager = MasterManager.Get();
+		if (masterManager.skin)
+			GUI.skin = masterManager.skin;
 		// Over the HUD (10), under the cursor (6) and the fade (5); lower depths draw on top.
 		GUI.depth = 7;
 		GUI.skin.label.alignment = TextAnchor.UpperLeft;
@@ -235,23 +164,25 @@ public class DialogPlayer : MonoBehaviour
 				return;
 		}
 
+		Dialog.DialogLine line = dialog.lines[dialog.current];
 		Utils.OutlinedLabel(new Rect(box.x + margin, box.y + margin, box.width - 2f * margin, 0.05f * h),
-			Localize(dialog.GetSpeaker()));
+			Localize(line.speaker));
 		Utils.OutlinedLabel(new Rect(box.x + margin, box.y + margin + 0.055f * h, box.width - 2f * margin, box.height - 2f * margin - 0.055f * h),
-			Localize(dialog.GetText()));
+			Localize(line.text));
 
 		// Answers stand in a column above the box, the first one highest.
 		float answerHeight = 0.06f * h;
 		float answerGap = 0.01f * h;
-		int chosen = -1;
 		for (int i = 0; i < answers; i++)
 		{
 			Rect r = new Rect(0.25f * w, box.y - (answers - i) * (answerHeight + answerGap), 0.5f * w, answerHeight);
-			if (GUI.Button(r, Localize(dialog.GetAnswer(i).text)) && chosen < 0)
-				chosen = i;
+			if (GUI.Button(r, Localize(line.answers[i].text)))
+			{
+				// The chosen answer adds its story key and moves on.
+				AddStory(line.answers[i].story);
+				Next();
+				return;
+			}
 		}
-		// Applied once every answer is drawn, so this frame still shows the whole choice.
-		if (chosen >= 0)
-			Answer(chosen);
 	}
 }

@@ -148,11 +148,6 @@ namespace UnityEngine
 			set { SetColor("_Color", value); }
 		}
 
-		public Texture mainTexture {
-			get { return GetTexture("_MainTex"); }
-			set { SetTexture("_MainTex", value); }
-		}
-
 		public Vector2 mainTextureOffset {
 			get { return GetTextureOffset("_MainTex"); }
 			set { SetTextureOffset("_MainTex", value); }
@@ -480,14 +475,6 @@ namespace UnityEngine
 
 		public void SetLayerWeight(int layerIndex, float weight) { S.layerWeights[layerIndex] = weight; }
 
-		// The base layer weighs 1, the others 0 until set.
-		public float GetLayerWeight(int layerIndex)
-		{
-			float w;
-			if (S.layerWeights.TryGetValue(layerIndex, out w))
-				return w;
-			return layerIndex == 0 ? 1f : 0f;
-		}
 	}
 
 	public class AnimationState
@@ -611,9 +598,6 @@ namespace UnityEngine
 		public float pitch = 1f;
 		public float pan = 0f;
 		public float minDistance = 1f;
-		public float maxDistance = 500f;
-		public bool loop = false;
-		public bool mute = false;
 
 		bool playing;
 		internal int playCount;
@@ -681,7 +665,6 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		public bool useWorldSpace = true;
 
 		sealed class Store
 		{

@@ -487,15 +487,11 @@ namespace UnityEngine
 
 	public class Input
 	{
-		static HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
 		static HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-		static HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
 		static HashSet<string> buttonsHeld = new HashSet<string>();
 		static HashSet<string> buttonsDown = new HashSet<string>();
 		static HashSet<string> buttonsUp = new HashSet<string>();
 		static HashSet<int> mouseHeld = new HashSet<int>();
-		static HashSet<int> mouseDown = new HashSet<int>();
-		static HashSet<int> mouseUp = new HashSet<int>();
 		static Dictionary<string, float> axes = new Dictionary<string, float>();
 		static Vector3 mouse;
 
@@ -509,16 +505,6 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key)
 		{
 			return keysDown.Contains(key);
-		}
-
-		public static bool GetKey(KeyCode key)
-		{
-			return keysHeld.Contains(key) || keysDown.Contains(key);
-		}
-
-		public static bool GetKeyUp(KeyCode key)
-		{
-			return keysUp.Contains(key);
 		}
 
 		public static bool GetButton(string buttonName)
@@ -554,33 +540,12 @@ namespace UnityEngine
 			return mouseHeld.Contains(button);
 		}
 
-		public static bool GetMouseButtonDown(int button)
-		{
-			return mouseDown.Contains(button);
-		}
-
-		public static bool GetMouseButtonUp(int button)
-		{
-			return mouseUp.Contains(button);
-		}
-
 		// --- host side ---
 
 		// The key is down (and held) during the next frame only.
 		internal static void PressKey(KeyCode key)
 		{
 			keysDown.Add(key);
-		}
-
-		internal static void SetKey(KeyCode key, bool held)
-		{
-			if (held)
-			{
-				if (keysHeld.Add(key))
-					keysDown.Add(key);
-			}
-			else if (keysHeld.Remove(key))
-				keysUp.Add(key);
 		}
 
 		internal static void SetButton(string buttonName, bool held)
@@ -605,12 +570,9 @@ namespace UnityEngine
 		internal static void SetMouseButton(int button, bool held)
 		{
 			if (held)
-			{
-				if (mouseHeld.Add(button))
-					mouseDown.Add(button);
-			}
-			else if (mouseHeld.Remove(button))
-				mouseUp.Add(button);
+				mouseHeld.Add(button);
+			else
+				mouseHeld.Remove(button);
 		}
 
 		internal static void SetMousePosition(Vector3 position)
@@ -622,24 +584,17 @@ namespace UnityEngine
 		internal static void EndFrame()
 		{
 			keysDown.Clear();
-			keysUp.Clear();
 			buttonsDown.Clear();
 			buttonsUp.Clear();
-			mouseDown.Clear();
-			mouseUp.Clear();
 		}
 
 		internal static void ResetState()
 		{
-			keysHeld.Clear();
 			keysDown.Clear();
-			keysUp.Clear();
 			buttonsHeld.Clear();
 			buttonsDown.Clear();
 			buttonsUp.Clear();
 			mouseHeld.Clear();
-			mouseDown.Clear();
-			mouseUp.Clear();
 			axes.Clear();
 			mouse = new Vector3(0f, 0f, 0f);
 		}

@@ -51,21 +51,6 @@ namespace UnityEngine
 		/// <summary>Interpolates with t clamped to [0, 1].</summary>
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 
-		public static bool Approximately(float a, float b)
-		{
-			return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
-		}
-
-		/// <summary>Wraps t into [0, length).</summary>
-		public static float Repeat(float t, float length)
-		{
-			return t - (float)Math.Floor(t / length) * length;
-		}
-
-		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-
-		/// <summary>Rounds half to even, like the engine.</summary>
-		public static int RoundToInt(float f) { return (int)Math.Round(f); }
 	}
 
 	public struct Vector2
@@ -244,15 +229,6 @@ namespace UnityEngine
 			return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
 		}
 
-		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-		{
-			Vector3 d = target - current;
-			float m = d.magnitude;
-			if (m <= maxDistanceDelta || m == 0f)
-				return target;
-			return current + d / m * maxDistanceDelta;
-		}
-
 		/// <summary>Unsigned angle in degrees, 0 to 180.</summary>
 		public static float Angle(Vector3 from, Vector3 to)
 		{
@@ -276,11 +252,6 @@ namespace UnityEngine
 			if (n < Mathf.Epsilon)
 				return zero;
 			return onNormal * Dot(vector, onNormal) / n;
-		}
-
-		public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-		{
-			return vector - Project(vector, planeNormal);
 		}
 
 		public static Vector3 Max(Vector3 a, Vector3 b)
@@ -677,8 +648,6 @@ namespace UnityEngine
 		public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
 		public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
 		public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
-		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
-		public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
 		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
 		/// <summary>Interpolates with t clamped to [0, 1].</summary>
@@ -916,34 +885,7 @@ namespace UnityEngine
 				m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
 		}
 
-		/// <summary>Transforms a point, with the projective divide.</summary>
-		public Vector3 MultiplyPoint(Vector3 v)
-		{
-			Vector4 r = this * new Vector4(v.x, v.y, v.z, 1f);
-			float w = r.w == 0f ? 1f : 1f / r.w;
-			return new Vector3(r.x * w, r.y * w, r.z * w);
-		}
-
-		/// <summary>Transforms a point by an affine matrix (last row ignored).</summary>
-		public Vector3 MultiplyPoint3x4(Vector3 v)
-		{
-			return new Vector3(
-				m00 * v.x + m01 * v.y + m02 * v.z + m03,
-				m10 * v.x + m11 * v.y + m12 * v.z + m13,
-				m20 * v.x + m21 * v.y + m22 * v.z + m23);
-		}
-
-		/// <summary>Transforms a direction (no translation).</summary>
-		public Vector3 MultiplyVector(Vector3 v)
-		{
-			return new Vector3(
-				m00 * v.x + m01 * v.y + m02 * v.z,
-				m10 * v.x + m11 * v.y + m12 * v.z,
-				m20 * v.x + m21 * v.y + m22 * v.z);
-		}
-
 		public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
-		public Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
 
 		/// <summary>The inverse, or zero when the matrix is singular.</summary>
 		public Matrix4x4 inverse
@@ -1051,24 +993,6 @@ namespace UnityEngine
 			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
 		}
 
-		/// <summary>True when the boxes overlap or touch.</summary>
-		public bool Intersects(Bounds bounds)
-		{
-			Vector3 aLo = min, aHi = max, bLo = bounds.min, bHi = bounds.max;
-			return aLo.x <= bHi.x && aHi.x >= bLo.x && aLo.y <= bHi.y && aHi.y >= bLo.y && aLo.z <= bHi.z && aHi.z >= bLo.z;
-		}
-
-		public void Encapsulate(Vector3 point)
-		{
-			SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-		}
-
-		public void Encapsulate(Bounds bounds)
-		{
-			Encapsulate(bounds.min);
-			Encapsulate(bounds.max);
-		}
-
 		public static bool operator ==(Bounds a, Bounds b) { return a.m_Center == b.m_Center && a.m_Extents == b.m_Extents; }
 		public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
 
@@ -1099,8 +1023,6 @@ namespace UnityEngine
 
 		public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
 		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
-
-		public Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
 
 		public override string ToString() { return "Origin: " + m_Origin + ", Dir: " + m_Direction; }
 	}

@@ -1,0 +1,72 @@
+using UnityEngine;
+using Xunit;
+
+public class DialogTests
+{
+	static void Fire1 ()
+	{
+		Engine.SetButton("Fire1", true);
+		Engine.Frame();
+		Engine.SetButton("Fire1", false);
+		Engine.Frame();
+	}
+
+	[Fact]
+	public void DialogShowsItsLinesTakesAnAnswerAndHandsItsAction ()
+	{
+		World.Level(() => {});
+		PlayerPrefs.SetInt("Language", 0);
+		DialogPlayer player = MasterManager.GetDialogPlayer();
+		string actions = "";
+		player.SetCallback(d => actions += d.GetAction() + ";");
+		player.Play("masterJoshTutorialSelect");
+		Engine.Frame();
+		World.Line("Maître Josh");
+		World.Line("Te revoilà, apprenti.");
+		Assert.Equal(GameManager.InGameState.Dialog, GameManager.GetInGameState());
+		Assert.True(Screen.lockCursor);
+
+		// Fire1 moves on to the question; it waits for an answer with the cursor free.
+		Fire1();
+		World.Line("Quelle arme veux-tu apprendre ?");
+		Assert.False(Screen.lockCursor);
+		Fire1();
+		Assert.StartsWith("Button", World.Line("Le bâton"));
+		World.Click("La fronde");
+		Engine.Frame();
+		Assert.True(SaveData.story.ContainsKey("tutorialSlingshotToDo"));
+		Assert.False(SaveData.story.ContainsKey("tutorialBoToDo"));
+
+		// A click on the last line ends the dialog.
+		World.Click("Bon choix. La salle d'entraînement t'attend.");
+		Engine.Frame();
+		Assert.Equal(GameManager.InGameState.Play, GameManager.GetInGameState());
+		Assert.True(Screen.lockCursor);
+		Assert.DoesNotContain("Bon choix", Engine.Screen());
+		Assert.True(SaveData.dialogs.ContainsKey("masterJoshTutorialSelect"));
+		Assert.Equal(";", actions);
+
+		// Played paused, the guard's dialog stops time until it ends and hands its action.
+		player.Play("tutoBo", true);
+		Engine.Frame();
+		Fire1();
+		Assert.Equal(0f, Time.timeScale);
+		Fire1();
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(";EnableBob;", actions);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void EmptyOrUnknownKeyPlaysNothing ()
+	{
+		World.Level(() => {});
+		foreach (string key in new[] { "", "noSuchDialog" }) {
+			MasterManager.GetDialogPlayer().Play(key);
+			Engine.Frame();
+			Assert.Equal(GameManager.InGameState.Play, GameManager.GetInGameState());
+			Assert.Equal(0, MasterManager.GetDialogPlayer().GetDialog().GetAnswersCount());
+		}
+		Assert.Empty(Engine.Errors);
+	}
+}
