@@ -32,10 +32,8 @@ public class ControlManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// True while the button is held, not only on the frame it goes down: the hero reads it in
-	/// FixedUpdate, which may run zero or several times in a frame and would miss a one-frame
-	/// press, and its jump code already waits timeBeforeJump after landing so a held button
-	/// doesn't jump again at once.
+	/// Held, not only pressed: the hero reads it in FixedUpdate, which a one-frame press could
+	/// miss, and waits a moment after landing before it jumps again.
 	/// </summary>
 	public bool GetJumpButton () {
 		return Input.GetButton ("Jump");

@@ -35,6 +35,7 @@ public class MasterManager : MonoBehaviour
 		MenuManager.Get ();
 		LevelManager.Get ();
 		NotificationManager.Get ();
+		MusicManager.Get ();
 
 		//il existe qu'un seul localization
 		globalLocalization = new Localization ();

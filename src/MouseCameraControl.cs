@@ -6,80 +6,56 @@ using UnityEngine;
 /// placed somewhere new.
 /// </summary>
 public class MouseCameraControl : MonoBehaviour {
-	// Horizontal distance behind the player and camera height above its feet at start.
-	public float distance = 4.0f;
-	public float height = 2.0f;
-	// Height of the point looked at, above the player's feet.
-	public float lookHeight = 1.2f;
+	// Starts 4 behind and 2 above the player's feet, looking at a point 1.2 above them.
+	const float distance = 4f, height = 2f, lookHeight = 1.2f;
 	// Degrees turned per unit of the Mouse X and Mouse Y axes.
-	public float sensitivityX = 3.0f;
-	public float sensitivityY = 3.0f;
-	// Pitch limits in degrees; positive looks down on the player.
-	public float minPitch = -30.0f;
-	public float maxPitch = 70.0f;
+	const float sensitivity = 3f;
 
 	Transform player;
-	float yaw;
-	float pitch;
-	float radius;
-	bool placed = false;
+	float yaw, pitch;
+	bool placed;
 
-	Transform FindPlayer () {
+	bool FindPlayer () {
 		if (player == null) {
 			GameObject go = GameObject.FindGameObjectWithTag ("Player");
 			player = go != null ? go.transform : null;
 		}
-		return player;
+		return player != null;
 	}
 
 	/// <summary>
-	/// Puts the camera behind the player, at distance and height, looking at it.
+	/// Puts the camera behind the player, looking at it.
 	/// </summary>
 	public void InitPosition () {
 		player = null;
-		if (FindPlayer () == null)
+		if (!FindPlayer ())
 			return;
-
-		Vector3 facing = player.forward;
-		facing.y = 0f;
-		if (facing.magnitude < 0.001f)
-			facing = Vector3.forward;
-		yaw = Mathf.Atan2 (facing.x, facing.z) * Mathf.Rad2Deg;
-
-		float rise = height - lookHeight;
-		pitch = Mathf.Clamp (Mathf.Atan2 (rise, distance) * Mathf.Rad2Deg, minPitch, maxPitch);
-		radius = Mathf.Sqrt (distance * distance + rise * rise);
+		yaw = player.eulerAngles.y;
+		pitch = Mathf.Atan2 (height - lookHeight, distance) * Mathf.Rad2Deg;
 		placed = true;
 		Place ();
 	}
 
 	/// <summary>
-	/// Turns around the player with the mouse and keeps the same distance to it. A new player
-	/// (respawned, or the first one found) gets the starting position instead.
+	/// Turns around the player with the mouse and keeps the same distance to it.
 	/// </summary>
 	public void UpdateCamera () {
-		Transform previous = player;
-		if (FindPlayer () == null)
-			return;
-		if (!placed || player != previous) {
+		if (!placed) {
 			InitPosition ();
 			return;
 		}
-
-		yaw += Input.GetAxis ("Mouse X") * sensitivityX;
-		if (yaw > 360.0f)
-			yaw -= 360.0f;
-		else if (yaw < 0.0f)
-			yaw += 360.0f;
-		// Moving the mouse up lowers the camera, so the view looks up.
-		pitch = Mathf.Clamp (pitch - Input.GetAxis ("Mouse Y") * sensitivityY, minPitch, maxPitch);
+		if (!FindPlayer ())
+			return;
+		yaw += Input.GetAxis ("Mouse X") * sensitivity;
+		// Moving the mouse up lowers the camera, so the view looks up; it never turns over the top.
+		pitch = Mathf.Clamp (pitch - Input.GetAxis ("Mouse Y") * sensitivity, -80f, 80f);
 		Place ();
 	}
 
 	void Place () {
 		Vector3 focus = player.position + Vector3.up * lookHeight;
-		Quaternion orbit = Quaternion.Euler (pitch, yaw, 0.0f);
-		transform.position = focus - orbit * Vector3.forward * radius;
+		float radius = new Vector2 (distance, height - lookHeight).magnitude;
+		transform.position = focus - Quaternion.Euler (pitch, yaw, 0f) * Vector3.forward * radius;
 		transform.LookAt (focus);
 	}
 }

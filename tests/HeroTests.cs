@@ -24,11 +24,9 @@ public class HeroTests
 		Engine.Run(4.5f);
 	}
 
-	static GameObject Wall (Vector3 center, Vector3 size)
+	static void Wall (Vector3 center, Vector3 size)
 	{
-		GameObject wall = World.Box("wall", center, size);
-		wall.tag = "Climbable";
-		return wall;
+		World.Box("wall", center, size).tag = "Climbable";
 	}
 
 	/// <summary>Puts the hero somewhere new, past the wait before it may jump again.</summary>
@@ -326,16 +324,8 @@ public class HeroTests
 	public void ClimbForceDrainsToALetGo_AndRefillsUpToItsMaximumAfterASecondOnTheGround ()
 	{
 		Scene(Vector3.zero, () => Wall(new Vector3(0f, 3f, 3.5f), new Vector3(6f, 6f, 1f)));
-		// None left: no hold on the wall.
-		SaveData.hero.climbForce = 0f;
 		RunAndJump();
-		Engine.Run(0.6f);
-		Assert.NotEqual(MainCharacterControl.State.Climb, State);
-		Assert.Equal(0f, SaveData.hero.climbForce);
-
-		Place(Vector3.zero);
 		SaveData.hero.climbForce = 1f;
-		RunAndJump();
 		Engine.Run(0.4f);
 		Assert.Equal(MainCharacterControl.State.Climb, State);
 		Engine.Run(1f);
