@@ -76,8 +76,6 @@ public static class Utils {
 	/// The hierarchy path from the top parent down to the object, e.g. "level/room/chest".
 	/// </summary>
 	public static string GetFullName (GameObject go) {
-		if (go == null)
-			return string.Empty;
 		string fullName = go.name;
 		Transform t = go.transform.parent;
 		while (t != null) {
@@ -88,8 +86,6 @@ public static class Utils {
 	}
 
 	public static GameObject GetTopParent (GameObject go) {
-		if (go == null)
-			return null;
 		Transform t = go.transform;
 		while (t.parent != null)
 			t = t.parent;
@@ -100,8 +96,6 @@ public static class Utils {
 	/// The object itself or its nearest ancestor that has the tag, else null.
 	/// </summary>
 	static GameObject GetTagged (GameObject go, string tag) {
-		if (go == null)
-			return null;
 		Transform t = go.transform;
 		while (t != null) {
 			if (t.gameObject.tag == tag)
@@ -128,8 +122,6 @@ public static class Utils {
 	/// the object itself is returned, so callers always get a position to work with.
 	/// </summary>
 	public static GameObject GetUpperTaggedObject (GameObject go) {
-		if (go == null)
-			return null;
 		GameObject upper = null;
 		Transform t = go.transform;
 		while (t != null) {
@@ -146,19 +138,14 @@ public static class Utils {
 	/// </summary>
 	public static string UpperTag (GameObject go) {
 		GameObject upper = GetUpperTaggedObject (go);
-		if (upper == null || !IsTagged (upper))
-			return untagged;
-		return upper.tag;
+		return IsTagged (upper) ? upper.tag : untagged;
 	}
 
 	/// <summary>
 	/// The level an object belongs to: its top parent's name without "Generated".
 	/// </summary>
 	public static string GetLevelOf (GameObject go) {
-		GameObject top = GetTopParent (go);
-		if (top == null)
-			return string.Empty;
-		return top.name.Replace ("Generated", string.Empty);
+		return GetTopParent (go).name.Replace ("Generated", string.Empty);
 	}
 
 	/// <summary>
@@ -169,13 +156,10 @@ public static class Utils {
 	/// </summary>
 	public static string GetCurrentLevel () {
 		string level = Application.loadedLevelName;
-		if (string.IsNullOrEmpty (level))
-			return string.Empty;
-
 		List<string> additive = new List<string> ();
 		GameObject[] objs = (GameObject[])Resources.FindObjectsOfTypeAll (typeof(GameObject));
 		foreach (GameObject go in objs) {
-			if (go == null || go.transform.parent != null || !go.activeInHierarchy)
+			if (go.transform.parent != null || !go.activeInHierarchy)
 				continue;
 			string rootName = go.name.Replace ("Generated", string.Empty);
 			if (rootName.Length > level.Length && rootName.StartsWith (level) && !additive.Contains (rootName))
@@ -194,43 +178,22 @@ public static class Utils {
 	/// </summary>
 	public static IEnumerator BackUp () {
 		FadeScreenManager fade = FadeScreenManager.Get ();
-		if (fade != null) {
-			fade.FadeOut ();
-			yield return new WaitForSeconds (fade.fadeLength);
-		}
+		fade.FadeOut ();
+		yield return new WaitForSeconds (fade.fadeLength);
 
-		GameObject player = GameObject.FindGameObjectWithTag ("Player");
-		if (player != null) {
-			MainCharacterControl control = player.GetComponent<MainCharacterControl> ();
-			if (control != null)
-				control.SetPosition (control.GetLastGroundPosition (), control.GetLastGroundRotation ());
-		}
+		MainCharacterControl control = GameObject.FindGameObjectWithTag ("Player").GetComponent<MainCharacterControl> ();
+		control.SetPosition (control.GetLastGroundPosition (), control.GetLastGroundRotation ());
 
-		fade = FadeScreenManager.Get ();
-		if (fade != null)
-			fade.FadeIn ();
+		FadeScreenManager.Get ().FadeIn ();
 	}
 
 	/// <summary>
 	/// Creates the prefab at the frame object's position and rotation, under the parent object.
-	/// A missing frame leaves the prefab's own placement; a missing parent leaves it at the top.
 	/// </summary>
 	public static GameObject Instantiate (string prefabPath, string framePath, string parentName) {
-		Object prefab = Resources.Load (prefabPath);
-		GameObject frame = GameObject.Find (framePath);
-		GameObject obj;
-		if (frame != null) {
-			obj = (GameObject)Object.Instantiate (prefab, frame.transform.position, frame.transform.rotation);
-		} else {
-			Debug.LogWarning ("Utils.Instantiate: no frame " + framePath + " for " + prefabPath);
-			obj = (GameObject)Object.Instantiate (prefab);
-		}
-
-		GameObject parent = GameObject.Find (parentName);
-		if (parent != null)
-			obj.transform.parent = parent.transform;
-		else
-			Debug.LogWarning ("Utils.Instantiate: no parent " + parentName + " for " + prefabPath);
+		Transform frame = GameObject.Find (framePath).transform;
+		GameObject obj = (GameObject)Object.Instantiate (Resources.Load (prefabPath), frame.position, frame.rotation);
+		obj.transform.parent = GameObject.Find (parentName).transform;
 		return obj;
 	}
 
@@ -239,10 +202,6 @@ public static class Utils {
 	/// </summary>
 	public static void Move (GameObject go, string framePath) {
 		GameObject frame = GameObject.Find (framePath);
-		if (go == null || frame == null) {
-			Debug.LogWarning ("Utils.Move: no frame " + framePath);
-			return;
-		}
 		go.transform.position = frame.transform.position;
 		go.transform.rotation = frame.transform.rotation;
 	}
@@ -262,11 +221,7 @@ public static class Utils {
 	/// water and ignore-raycast layers don't hide anything.
 	/// </summary>
 	public static bool CameraSees (GameObject camera, Transform target) {
-		if (camera == null || target == null)
-			return false;
 		Camera cam = camera.GetComponent<Camera> ();
-		if (cam == null || !cam.enabled)
-			return false;
 
 		Vector3 p = cam.WorldToScreenPoint (target.position);
 		if (p.z < cam.nearClipPlane || p.z > cam.farClipPlane)
