@@ -437,6 +437,16 @@ namespace UnityEngine
 			return s_Colliders;
 		}
 
+		// The colliders on the mask's layers that take part, with their shapes; triggers only if asked.
+		static IEnumerable<KeyValuePair<Collider, PhysicsShape>> Shapes(int layerMask, bool withTriggers)
+		{
+			foreach (Collider c in Alive()) {
+				PhysicsShape s;
+				if ((withTriggers || !c.isTrigger) && c.TakesPart() && InMask(c, layerMask) && c.GetShape(out s))
+					yield return new KeyValuePair<Collider, PhysicsShape>(c, s);
+			}
+		}
+
 		static long PairKey(Collider a, Collider b)
 		{
 			long x = (uint)a.GetInstanceID(), y = (uint)b.GetInstanceID();
@@ -502,12 +512,9 @@ namespace UnityEngine
 			Vector3 dir = direction / dl;
 			bool found = false;
 			float best = distance;
-			foreach (Collider c in Alive()) {
-				if (c.isTrigger || !c.TakesPart() || !InMask(c, layerMask))
-					continue;
-				PhysicsShape s;
-				if (!c.GetShape(out s))
-					continue;
+			foreach (KeyValuePair<Collider, PhysicsShape> pair in Shapes(layerMask, false)) {
+				Collider c = pair.Key;
+				PhysicsShape s = pair.Value;
 				float t;
 				Vector3 n;
 				if (s.Ray(origin, dir, best, out t, out n) && (!found || t < best)) {
@@ -527,12 +534,8 @@ namespace UnityEngine
 
 		public static bool CheckCapsule(Vector3 start, Vector3 end, float radius, int layermask = DefaultRaycastLayers)
 		{
-			foreach (Collider c in Alive()) {
-				if (c.isTrigger || !c.TakesPart() || !InMask(c, layermask))
-					continue;
-				PhysicsShape s;
-				if (!c.GetShape(out s))
-					continue;
+			foreach (KeyValuePair<Collider, PhysicsShape> pair in Shapes(layermask, false)) {
+				PhysicsShape s = pair.Value;
 				Vector3 smin, smax;
 				s.Aabb(out smin, out smax);
 				if (!PhysicsGeometry.AabbOverlap(Vector3.Min(start, end) - Vector3.one * radius, Vector3.Max(start, end) + Vector3.one * radius, smin, smax))
@@ -555,19 +558,15 @@ namespace UnityEngine
 			bool found = false;
 			float best = distance;
 			PhysicsShape bestShape = new PhysicsShape();
-			foreach (Collider c in Alive()) {
-				if (c.isTrigger || !c.TakesPart() || !InMask(c, layerMask))
-					continue;
-				PhysicsShape s;
-				if (!c.GetShape(out s))
-					continue;
+			foreach (KeyValuePair<Collider, PhysicsShape> pair in Shapes(layerMask, false)) {
+				PhysicsShape s = pair.Value;
 				float t;
 				// Colliders already overlapping the capsule at the start are not reported.
 				if (PhysicsGeometry.Sweep(ref s, point1, point2, radius, dir, best, 0f, false, out t) && (!found || t < best)) {
 					found = true;
 					best = t;
 					bestShape = s;
-					hitInfo.m_Collider = c;
+					hitInfo.m_Collider = pair.Key;
 				}
 			}
 			if (!found)
@@ -584,15 +583,9 @@ namespace UnityEngine
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
 		{
 			List<Collider> found = new List<Collider>();
-			foreach (Collider c in Alive()) {
-				if (!c.TakesPart() || !InMask(c, layerMask))
-					continue;
-				PhysicsShape s;
-				if (!c.GetShape(out s))
-					continue;
-				if (s.Sd(position) <= radius)
-					found.Add(c);
-			}
+			foreach (KeyValuePair<Collider, PhysicsShape> pair in Shapes(layerMask, true))
+				if (pair.Value.Sd(position) <= radius)
+					found.Add(pair.Key);
 			return found.ToArray();
 		}
 
