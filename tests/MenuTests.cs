@@ -18,28 +18,21 @@ public class MenuTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// A menu drawn after a click shows from the next frame.
-	static void Click (string text)
-	{
-		World.Click(text);
-		Engine.Frame();
-	}
-
 	[Fact]
 	public void OptionsSwitchTheLanguageOfEveryLabel ()
 	{
 		World.StartGame(0);
 		Engine.Run(1f);
-		Click("Options");
+		World.Open("Options");
 		Assert.StartsWith("Toggle off", World.Line("Anglais"));
-		Click("Anglais");
+		World.Open("Anglais");
 		Assert.Equal(1, PlayerPrefs.GetInt("Language"));
 		Assert.StartsWith("Toggle on", World.Line("English"));
 		World.Line("Back");
-		Click("French");
+		World.Open("French");
 		Assert.Equal(0, PlayerPrefs.GetInt("Language"));
 		Assert.StartsWith("Toggle on", World.Line("Français"));
-		Click("Retour");
+		World.Open("Retour");
 		Assert.StartsWith("Button", World.Line("Jouer"));
 		Assert.Contains("Jeu en cours de développement", Engine.Screen());
 		Assert.Empty(Engine.Errors);
@@ -89,9 +82,9 @@ public class MenuTests
 		Assert.Equal(0f, Time.timeScale);
 		foreach (string label in new[] { "Back to game", "Load", "Options", "Quit" })
 			Assert.StartsWith("Button", World.Line(label));
-		Click("Options");
-		Click("Back");
-		Click("Back to game");
+		World.Open("Options");
+		World.Open("Back");
+		World.Open("Back to game");
 		Assert.Equal(GameManager.GameState.Game, GameManager.GetGameState());
 		Engine.PressKey(KeyCode.Escape);
 		Engine.Frame();

@@ -19,13 +19,6 @@ public class SaveTests
 		return GameObject.FindGameObjectWithTag("Player").GetComponent<MainCharacterControl>();
 	}
 
-	// A menu drawn after a click shows from the next frame.
-	static void Click (string text)
-	{
-		World.Click(text);
-		Engine.Frame();
-	}
-
 	static void Press (KeyCode key)
 	{
 		Engine.PressKey(key);
@@ -61,7 +54,7 @@ public class SaveTests
 		Engine.Frame();
 		Assert.Equal(GameManager.GameState.Menu, GameManager.GetGameState());
 		Assert.Equal(5, Engine.Screen().Split("\"Empty slot\"").Length - 1);
-		Click("Empty slot");
+		World.Open("Empty slot");
 		Assert.True(File.Exists("slot0.sav"));
 		// The place is the level's name, a key with no text here: the key itself is shown.
 		Assert.StartsWith("Button", World.Line("testLevel 0:00:05"));
@@ -86,7 +79,7 @@ public class SaveTests
 		SaveData.Clear();
 		SaveLoadManager.Get().LoadLevel("titleMenu");
 		Engine.Run(6f);
-		Click("Load");
+		World.Open("Load");
 		World.Click("testLevel 0:01:05");
 		Engine.Run(2f);
 		Assert.Equal(GameManager.GameState.Loading, GameManager.GetGameState());
@@ -145,7 +138,7 @@ public class SaveTests
 		SaveData.hero.money = 7;
 		File.WriteAllText("slot0.sav", "not a save");
 		Press(KeyCode.Escape);
-		Click("Load");
+		World.Open("Load");
 		Assert.Equal(5, Engine.Screen().Split("\"Empty slot\"").Length - 1);
 		World.Click("Empty slot");
 		Engine.Run(1f);

@@ -74,6 +74,13 @@ static class World
 
 	public static void Click (string text) { Click(text, 0); }
 
+	/// <summary>Clicks, then runs the frame where what the click opened is drawn.</summary>
+	public static void Open (string text)
+	{
+		Click(text);
+		Engine.Frame();
+	}
+
 	public static void Click (string text, int button)
 	{
 		Vector2 p = Find(text);
