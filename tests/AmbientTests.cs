@@ -88,9 +88,10 @@ public class AmbientTests
 		Engine.Run(2f);
 		Assert.Equal(0.5f, fade.GetFactor(), 2);
 
-		for (int i = 0; i < 5000 && !random.isPlaying; i++)
+		// A sound with no clip is over at once, so another random one starts later.
+		for (int i = 0; i < 10000 && random.playCount < 2; i++)
 			Engine.Frame();
-		Assert.True(random.isPlaying);
+		Assert.Equal(2, random.playCount);
 		Assert.InRange(random.volume, 0f, 0.2f);
 		Assert.Empty(Engine.Errors);
 	}

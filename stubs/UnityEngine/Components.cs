@@ -254,6 +254,9 @@ namespace UnityEngine
 
 	public class AudioClip : Object
 	{
+		// Seconds the clip lasts; the art is not in the project, so no clip is ever loaded.
+		public float length { get; internal set; }
+
 		public AudioClip()
 		{
 		}
@@ -600,15 +603,18 @@ namespace UnityEngine
 		public float minDistance = 1f;
 
 		bool playing;
+		float started;
 		internal int playCount;
 
+		// True while the clip plays, in real time; a source with no clip is over at once.
 		public bool isPlaying {
-			get { return playing; }
+			get { return playing && clip != null && Time.realtimeSinceStartup - started < clip.length; }
 		}
 
 		public void Play()
 		{
 			playing = true;
+			started = Time.realtimeSinceStartup;
 			playCount++;
 		}
 
