@@ -1,10 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// Plays one dialog at a time: puts the game in the dialog state, shows the line, moves on with
-/// Fire1 or a click on the text box, waits for a choice on lines with answers, and at the end
-/// records the dialog in SaveData.dialogs, adds its story key, returns to play and hands the
-/// dialog to the callback. Speakers and texts are keys of Resources "Texts/dialogsLocalization".
+/// Plays one dialog at a time, across players (one asked while another shows waits its turn):
+/// puts the game in the dialog state, shows the line, moves on with Fire1 or a click on the text
+/// box, waits for a choice on lines with answers, and at the end records the dialog in
+/// SaveData.dialogs, adds its story key, returns to play once none waits and hands the dialog to
+/// the callback. Speakers and texts are keys of Resources "Texts/dialogsLocalization".
 /// </summary>
 public class DialogPlayer : MonoBehaviour
 {
@@ -15,6 +16,18 @@ public class DialogPlayer : MonoBehaviour
 	static readonly Dialog noDialog = new Dialog();
 
 	static Localization texts;
+
+	// A dialog asked while another shows, with the player and pause it was asked with.
+	class Asked
+	{
+		public DialogPlayer player;
+		public Dialog dialog;
+		public bool pause;
+	}
+
+	// The player whose dialog shows, and the dialogs waiting for it to end, first asked first.
+	static DialogPlayer showing;
+	static readonly System.Collections.Generic.List<Asked> waiting = new System.Collections.Generic.List<Asked>();
 
 	Dialog dialog;
 	System.Action<Dialog> callback;
@@ -41,22 +54,35 @@ public class DialogPlayer : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Plays the dialog with this key; pause stops time (timeScale 0) while it shows. Ignored
-	/// while a dialog plays; an empty or unknown key plays nothing.
+	/// Plays the dialog with this key; pause stops time (timeScale 0) while it shows. While a
+	/// dialog shows, it waits until the ones before it end, unless it already shows or waits;
+	/// an empty or unknown key plays nothing.
 	/// </summary>
 	public void Play(string key, bool pause)
 	{
-		if (dialog != null)
-			return;
-
-		dialog = Dialog.Get(key);
-		if (dialog == null)
+		Dialog asked = Dialog.Get(key);
+		if (asked == null)
 		{
 			Debug.Log("DialogPlayer on " + name + ": no dialog \"" + key + "\", nothing played");
 			return;
 		}
 
-		Debug.Log("DialogPlayer plays " + key);
+		// Players destroyed with their level take their waiting dialogs with them.
+		waiting.RemoveAll(a => a.player == null);
+		if (showing != null && showing.dialog != null)
+		{
+			if (showing.dialog.key != key && !waiting.Exists(a => a.dialog.key == key))
+				waiting.Add(new Asked { player = this, dialog = asked, pause = pause });
+			return;
+		}
+		Show(asked, pause);
+	}
+
+	void Show(Dialog asked, bool pause)
+	{
+		showing = this;
+		dialog = asked;
+		Debug.Log("DialogPlayer plays " + dialog.key);
 		startFrame = Time.frameCount;
 		fireHeld = Input.GetButton("Fire1");
 		GameManager.SetDialogInGameState(pause);
@@ -91,7 +117,16 @@ public class DialogPlayer : MonoBehaviour
 
 		SaveData.dialogs[done.key] = "played";
 		AddStory(done.story);
-		GameManager.SetPlayInGameState();
+		// The game returns to play once no dialog waits.
+		waiting.RemoveAll(a => a.player == null);
+		if (waiting.Count > 0)
+		{
+			Asked next = waiting[0];
+			waiting.RemoveAt(0);
+			next.player.Show(next.dialog, next.pause);
+		}
+		else
+			GameManager.SetPlayInGameState();
 		if (callback != null)
 			callback(done);
 	}

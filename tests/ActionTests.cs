@@ -170,11 +170,17 @@ public class ActionTests
 		GoTo(40, 0);
 		Fire();
 		Assert.True(SaveData.story.ContainsKey("heroHomeMap"));
-		// The link brings reno (who gives his first speech) and his airship.
+		// The link brings reno and his airship; his first speech shows once the link's dialog ends.
 		GoTo(50, 0);
 		Assert.Contains("A link!", Engine.Screen());
-		for (int i = 0; i < 4; i++)
+		Assert.DoesNotContain("There you are, kid!", Engine.Screen());
+		Fire();
+		Fire();
+		Assert.Contains("There you are, kid!", Engine.Screen());
+		Assert.Equal(GameManager.InGameState.Dialog, GameManager.GetInGameState());
+		for (int i = 0; i < 3; i++)
 			Fire();
+		Assert.Equal(GameManager.InGameState.Play, GameManager.GetInGameState());
 		Transform reno = GameObject.FindGameObjectWithTag("NPC").transform.parent;
 		Assert.Equal("heroHomeGenerated", reno.parent.name);
 		Assert.Equal(new Vector3(0, 0, 8), reno.position);

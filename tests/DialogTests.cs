@@ -58,6 +58,37 @@ public class DialogTests
 	}
 
 	[Fact]
+	public void DialogsAskedTogetherShowOneAfterTheOtherWithTheirOwnPause ()
+	{
+		World.Level(() => {});
+		DialogPlayer master = MasterManager.GetDialogPlayer();
+		DialogPlayer other = new GameObject("reno").AddComponent<DialogPlayer>();
+		master.Play("tutoBo", true);
+		other.Play("tuto02WellDone");
+		// Already showing or waiting: not asked twice.
+		master.Play("tutoBo", true);
+		other.Play("tuto02WellDone");
+		Engine.Frame();
+		World.Line("This is Bob, our guard. Sneak up on him and knock him out with your staff.");
+		Assert.DoesNotContain("Quick legs", Engine.Screen());
+		Fire1();
+		Assert.Equal(0f, Time.timeScale);
+
+		// The paused one ends: the other shows, with time running, and the game is still in dialog.
+		Fire1();
+		World.Line("Quick legs. That's a start.");
+		Assert.DoesNotContain("This is Bob", Engine.Screen());
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(GameManager.InGameState.Dialog, GameManager.GetInGameState());
+		Fire1();
+		Assert.Equal(GameManager.InGameState.Play, GameManager.GetInGameState());
+		Engine.Frame();
+		Assert.DoesNotContain("Quick legs", Engine.Screen());
+		Assert.DoesNotContain("This is Bob", Engine.Screen());
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
 	public void EmptyOrUnknownKeyPlaysNothing ()
 	{
 		World.Level(() => {});
