@@ -110,11 +110,8 @@ namespace UnityEngine
 	{
 		public Shader shader;
 
-		Dictionary<string, Color> colors = new Dictionary<string, Color>();
-		Dictionary<string, float> floats = new Dictionary<string, float>();
-		Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-		Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
-		Dictionary<string, Vector2> scales = new Dictionary<string, Vector2>();
+		// Property values by kind and name, e.g. "color _Color" or "offset _MainTex".
+		Dictionary<string, object> values = new Dictionary<string, object>();
 
 		// The renderer this material is the instance of (see Renderer.material).
 		internal Renderer instanceOwner;
@@ -136,11 +133,7 @@ namespace UnityEngine
 				return;
 			name = source.name;
 			shader = source.shader;
-			colors = new Dictionary<string, Color>(source.colors);
-			floats = new Dictionary<string, float>(source.floats);
-			textures = new Dictionary<string, Texture>(source.textures);
-			offsets = new Dictionary<string, Vector2>(source.offsets);
-			scales = new Dictionary<string, Vector2>(source.scales);
+			values = new Dictionary<string, object>(source.values);
 		}
 
 		public Color color {
@@ -158,71 +151,29 @@ namespace UnityEngine
 			set { SetTextureScale("_MainTex", value); }
 		}
 
+		T Get<T>(string key, T unset)
+		{
+			object v;
+			if (values.TryGetValue(key, out v))
+				return (T)v;
+			return unset;
+		}
+
 		// An unset color reads white (the usual shader default).
-		public Color GetColor(string propertyName)
-		{
-			Color c;
-			if (colors.TryGetValue(propertyName, out c))
-				return c;
-			return new Color(1f, 1f, 1f, 1f);
-		}
+		public Color GetColor(string propertyName) { return Get("color " + propertyName, new Color(1f, 1f, 1f, 1f)); }
+		public void SetColor(string propertyName, Color color) { values["color " + propertyName] = color; }
 
-		public void SetColor(string propertyName, Color color)
-		{
-			colors[propertyName] = color;
-		}
+		public float GetFloat(string propertyName) { return Get("float " + propertyName, 0f); }
+		public void SetFloat(string propertyName, float value) { values["float " + propertyName] = value; }
 
-		public float GetFloat(string propertyName)
-		{
-			float f;
-			if (floats.TryGetValue(propertyName, out f))
-				return f;
-			return 0f;
-		}
+		public Texture GetTexture(string propertyName) { return Get<Texture>("texture " + propertyName, null); }
+		public void SetTexture(string propertyName, Texture texture) { values["texture " + propertyName] = texture; }
 
-		public void SetFloat(string propertyName, float value)
-		{
-			floats[propertyName] = value;
-		}
+		public Vector2 GetTextureOffset(string propertyName) { return Get("offset " + propertyName, new Vector2(0f, 0f)); }
+		public void SetTextureOffset(string propertyName, Vector2 offset) { values["offset " + propertyName] = offset; }
 
-		public Texture GetTexture(string propertyName)
-		{
-			Texture t;
-			if (textures.TryGetValue(propertyName, out t))
-				return t;
-			return null;
-		}
-
-		public void SetTexture(string propertyName, Texture texture)
-		{
-			textures[propertyName] = texture;
-		}
-
-		public Vector2 GetTextureOffset(string propertyName)
-		{
-			Vector2 v;
-			if (offsets.TryGetValue(propertyName, out v))
-				return v;
-			return new Vector2(0f, 0f);
-		}
-
-		public void SetTextureOffset(string propertyName, Vector2 offset)
-		{
-			offsets[propertyName] = offset;
-		}
-
-		internal Vector2 GetTextureScale(string propertyName)
-		{
-			Vector2 v;
-			if (scales.TryGetValue(propertyName, out v))
-				return v;
-			return new Vector2(1f, 1f);
-		}
-
-		internal void SetTextureScale(string propertyName, Vector2 scale)
-		{
-			scales[propertyName] = scale;
-		}
+		internal Vector2 GetTextureScale(string propertyName) { return Get("scale " + propertyName, new Vector2(1f, 1f)); }
+		internal void SetTextureScale(string propertyName, Vector2 scale) { values["scale " + propertyName] = scale; }
 	}
 
 	public class Mesh : Object
