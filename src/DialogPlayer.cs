@@ -60,6 +60,13 @@ public class DialogPlayer : MonoBehaviour
 	/// </summary>
 	public void Play(string key, bool pause)
 	{
+		// Players destroyed with their level take their waiting dialogs with them. A dialog asked
+		// again on every frame while it shows or waits is turned away before its data is read.
+		waiting.RemoveAll(a => a.player == null);
+		bool busy = showing != null && showing.dialog != null;
+		if (busy && (showing.dialog.key == key || waiting.Exists(a => a.dialog.key == key)))
+			return;
+
 		Dialog asked = Dialog.Get(key);
 		if (asked == null)
 		{
@@ -67,15 +74,10 @@ public class DialogPlayer : MonoBehaviour
 			return;
 		}
 
-		// Players destroyed with their level take their waiting dialogs with them.
-		waiting.RemoveAll(a => a.player == null);
-		if (showing != null && showing.dialog != null)
-		{
-			if (showing.dialog.key != key && !waiting.Exists(a => a.dialog.key == key))
-				waiting.Add(new Asked { player = this, dialog = asked, pause = pause });
-			return;
-		}
-		Show(asked, pause);
+		if (busy)
+			waiting.Add(new Asked { player = this, dialog = asked, pause = pause });
+		else
+			Show(asked, pause);
 	}
 
 	void Show(Dialog asked, bool pause)
