@@ -21,17 +21,11 @@ public class Arrow : MonoBehaviour {
 		hitNumber = Mathf.Abs (GetInstanceID ());
 	}
 
-	static bool IsUnder (Transform t, Transform ancestor) {
-		while (t != null && t != ancestor)
-			t = t.parent;
-		return t != null;
-	}
-
 	void Update () {
 		velocity += Physics.gravity * Time.deltaTime;
 		Vector3 step = velocity * Time.deltaTime;
 		RaycastHit hit;
-		if (Physics.Raycast (transform.position, step, out hit, step.magnitude) && !IsUnder (hit.transform, origin.transform)) {
+		if (Physics.Raycast (transform.position, step, out hit, step.magnitude) && !Utils.IsUnder (hit.transform, origin.transform)) {
 			Hit (hit.collider.gameObject);
 			Destroy (gameObject);
 			return;

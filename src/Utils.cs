@@ -206,7 +206,10 @@ public static class Utils {
 		go.transform.rotation = frame.transform.rotation;
 	}
 
-	static bool IsUnder (Transform t, Transform ancestor) {
+	/// <summary>
+	/// True when t is the ancestor or one of its descendants.
+	/// </summary>
+	public static bool IsUnder (Transform t, Transform ancestor) {
 		while (t != null) {
 			if (t == ancestor)
 				return true;
