@@ -28,9 +28,7 @@ public class ActionTests
 
 	internal static void Press (string button)
 	{
-		Engine.SetButton(button, true);
-		Engine.Frame();
-		Engine.SetButton(button, false);
+		World.Press(button);
 		Engine.Run(0.2f);
 	}
 

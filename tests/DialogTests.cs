@@ -3,14 +3,6 @@ using Xunit;
 
 public class DialogTests
 {
-	static void Fire1 ()
-	{
-		Engine.SetButton("Fire1", true);
-		Engine.Frame();
-		Engine.SetButton("Fire1", false);
-		Engine.Frame();
-	}
-
 	[Fact]
 	public void DialogShowsItsLinesTakesAnAnswerAndHandsItsAction ()
 	{
@@ -27,10 +19,10 @@ public class DialogTests
 		Assert.True(Screen.lockCursor);
 
 		// Fire1 moves on to the question; it waits for an answer with the cursor free.
-		Fire1();
+		World.Press("Fire1");
 		World.Line("Quelle arme veux-tu apprendre ?");
 		Assert.False(Screen.lockCursor);
-		Fire1();
+		World.Press("Fire1");
 		Assert.StartsWith("Button", World.Line("Le bâton"));
 		World.Click("La fronde");
 		Engine.Frame();
@@ -49,9 +41,9 @@ public class DialogTests
 		// Played paused, the guard's dialog stops time until it ends and hands its action.
 		player.Play("tutoBo", true);
 		Engine.Frame();
-		Fire1();
+		World.Press("Fire1");
 		Assert.Equal(0f, Time.timeScale);
-		Fire1();
+		World.Press("Fire1");
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(";EnableBob;", actions);
 		Assert.Empty(Engine.Errors);
@@ -71,16 +63,16 @@ public class DialogTests
 		Engine.Frame();
 		World.Line("This is Bob, our guard. Sneak up on him and knock him out with your staff.");
 		Assert.DoesNotContain("Quick legs", Engine.Screen());
-		Fire1();
+		World.Press("Fire1");
 		Assert.Equal(0f, Time.timeScale);
 
 		// The paused one ends: the other shows, with time running, and the game is still in dialog.
-		Fire1();
+		World.Press("Fire1");
 		World.Line("Quick legs. That's a start.");
 		Assert.DoesNotContain("This is Bob", Engine.Screen());
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(GameManager.InGameState.Dialog, GameManager.GetInGameState());
-		Fire1();
+		World.Press("Fire1");
 		Assert.Equal(GameManager.InGameState.Play, GameManager.GetInGameState());
 		Engine.Frame();
 		Assert.DoesNotContain("Quick legs", Engine.Screen());

@@ -36,20 +36,12 @@ public class HeroTests
 		Engine.Run(0.3f);
 	}
 
-	static void Press (string button)
-	{
-		Engine.SetButton(button, true);
-		Engine.Frame();
-		Engine.SetButton(button, false);
-		Engine.Frame();
-	}
-
 	/// <summary>Runs forward for a moment and jumps; Vertical stays held.</summary>
 	static void RunAndJump ()
 	{
 		Engine.SetAxis("Vertical", 1f);
 		Engine.Run(0.3f);
-		Press("Jump");
+		World.Press("Jump");
 	}
 
 	// Job 14 -----------------------------------------------------------------------------------
@@ -68,7 +60,7 @@ public class HeroTests
 		Assert.InRange(At.x, 4f, 6f);
 		Assert.InRange(At.z, -0.2f, 0.2f);
 
-		Press("Jump");
+		World.Press("Jump");
 		Engine.Run(0.3f);
 		Assert.Equal(MainCharacterControl.State.Jump, State);
 		Assert.True(At.y > 0.8f);
@@ -196,12 +188,12 @@ public class HeroTests
 		Scene(Vector3.zero, () => {});
 		SaveData.hero.EnableItem(ItemName.Bo);
 		SaveData.controls.primary = ItemName.Bo;
-		Press("Fire1");
+		World.Press("Fire1");
 		Assert.Equal(MainCharacterControl.State.Slash, State);
 		Assert.Equal(1, Anim.GetInteger("AttackNumber"));
 		// Pressed again while the animation allows a next attack: chained when this one ends.
 		Anim.SetFloat("AttackNext", 1f);
-		Press("Fire1");
+		World.Press("Fire1");
 		Anim.SetFloat("AttackNext", 0f);
 		EndAttack();
 		Assert.Equal(2, Anim.GetInteger("AttackNumber"));
@@ -303,7 +295,7 @@ public class HeroTests
 		// A ceiling stops the jump at once.
 		Place(new Vector3(4f, 0f, 0f));
 		float top = 0f;
-		Press("Jump");
+		World.Press("Jump");
 		for (int i = 0; i < 25; i++) {
 			Engine.Frame();
 			top = Mathf.Max(top, At.y);

@@ -42,6 +42,15 @@ static class World
 		Engine.Start("testLevel");
 	}
 
+	/// <summary>Holds the button for one frame, then lets one frame pass released.</summary>
+	public static void Press (string button)
+	{
+		Engine.SetButton(button, true);
+		Engine.Frame();
+		Engine.SetButton(button, false);
+		Engine.Frame();
+	}
+
 	public static GameObject Box (string name, Vector3 center, Vector3 size)
 	{
 		GameObject box = new GameObject(name);
