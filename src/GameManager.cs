@@ -40,6 +40,7 @@ public class GameManager : MonoBehaviour {
     {
         NoCursor();
         timeScale = 1.0f;
+        Time.timeScale = timeScale;
 
         Debug.Log("init lock "+lockCursor+" show "+showCursor+" time "+timeScale);
     }

@@ -96,6 +96,23 @@ public class SaveTests
 	}
 
 	[Fact]
+	public void LoadFromTheInGameMenuOverAPausedDialogRunsTimeAgain ()
+	{
+		Play();
+		SaveData.playedTime = 65f;
+		SaveLoadManager.Get().Save("slot1.sav");
+		MasterManager.GetDialogPlayer().Play("tutoBo", true);
+		Engine.Frame();
+		Press(KeyCode.Escape);
+		World.Open("Load");
+		World.Click("testLevel 0:01:05");
+		Engine.Run(10f);
+		Assert.Equal(GameManager.GameState.Game, GameManager.GetGameState());
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
 	public void DebugKeys ()
 	{
 		Play();
