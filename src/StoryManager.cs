@@ -41,7 +41,10 @@ public class StoryManager : MonoBehaviour {
 
 	void InstantiateMandatoryObjects (){
 		// Runs every frame, so the hero and camera are recreated whenever they are missing.
-		// Camera.main must exist here before InitPosition is called.
+		// The camera comes first: Camera.main must exist before InitPosition is called.
+		if (!GameObject.FindGameObjectWithTag ("MainCamera"))
+			Instantiate (Resources.Load("Prefabs/Utils/mainCamera"));
+
 		if (!GameObject.FindGameObjectWithTag ("Player") ){
 			Transform spawn = GetLastLoadedSpawn("PlayerSpawn");
 			if (spawn){
@@ -49,9 +52,6 @@ public class StoryManager : MonoBehaviour {
 				Camera.main.GetComponent<MouseCameraControl>().InitPosition();
 			}
 		}
-
-		if (!GameObject.FindGameObjectWithTag ("MainCamera"))
-			Instantiate (Resources.Load("Prefabs/Utils/mainCamera"));
 	}
 
 	/// <summary>

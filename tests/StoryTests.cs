@@ -88,8 +88,12 @@ public class StoryTests
 		instructor.transform.position = new Vector3(3, 0, 6);
 		Object.DontDestroyOnLoad(instructor);
 
+		// With neither hero nor camera, both are made and the camera looks at the hero.
+		Object.Destroy(Camera.main.gameObject);
 		Assert.Equal("thiefGuild,thiefGuildTutorial000", LoadThiefGuild());
 		Assert.True(GameObject.FindGameObjectWithTag("Player").transform.position == new Vector3(3, 0, 2));
+		Assert.Equal(0f, Vector3.Angle(Camera.main.transform.forward, new Vector3(3, 1.2f, 2) - Camera.main.transform.position), 1);
+		Assert.Empty(Engine.Errors);
 		Animation cutScene = CutSceneManager.Get().animation;
 		Assert.True(cutScene.IsPlaying("scene000"));
 		Assert.Equal("thiefGuild,thiefGuildTutorial000", LoadThiefGuild());
