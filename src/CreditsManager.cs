@@ -68,7 +68,8 @@ public class CreditsManager : MonoBehaviour
 
         foreach (Line l in lines)
         {
-            string m = l.line[0];
+            // An empty text line is a blank row.
+            string m = l.line.Count > 0 ? l.line[0] : "";
 
 
 

@@ -55,6 +55,13 @@ public class MenuTests
 		Assert.Equal("titleMenu", Application.loadedLevelName);
 		Assert.Equal(GameManager.GameState.Menu, GameManager.GetGameState());
 		Assert.StartsWith("Button", World.Line("Play"));
+
+		// An empty line, as a last newline gives, is a blank row.
+		CreditsManager blank = new GameObject("blank").AddComponent<CreditsManager>();
+		blank.text = new TextAsset { text = "text\tOur players\n" };
+		blank.skin = new GUISkin();
+		Engine.Frame();
+		World.Line("Our players");
 		Assert.Empty(Engine.Errors);
 	}
 
