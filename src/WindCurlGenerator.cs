@@ -39,7 +39,7 @@ public class WindCurlGenerator : MonoBehaviour {
 			parentCurl.GetComponentInChildren<Animation>().Play( name );
 
 			// Configure curl.
-			parentCurl.transform.parent = transform.parent;					//set the parent as the parent of the object owning the script
+			parentCurl.transform.parent = transform;					//set the object owning the script as the parent, so the curls are counted
 		}
 	}
 }

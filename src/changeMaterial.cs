@@ -8,7 +8,7 @@ public class changeMaterial : MonoBehaviour {
 		// A missing texture is only logged, and the assignment still runs.
 		if (!t)
 			Debug.Log ("Pb Texture!");
-		renderer.material.SetTexture ("_mainTex", t);
+		renderer.material.SetTexture ("_MainTex", t);
 	}
 	
 	// Update is called once per frame

@@ -196,8 +196,8 @@ public class AmbientTests
 		Assert.InRange(new Vector2(d.x, d.z).magnitude, 4300f, 4400f);
 		Assert.Equal(100f, cloud0.position.y, 2);
 
-		Transform wind = GameObject.Find("wind").transform;
-		Assert.Equal(21, wind.childCount);
+		Transform wind = GameObject.Find("wind/curls").transform;
+		Assert.Equal(20, wind.childCount);
 		Assert.InRange(wind.GetChild(1).position.x, 48f, 52f);
 
 		foreach (string style in new[] { "rope", "chain" }) {
@@ -232,7 +232,7 @@ public class AmbientTests
 		Assert.InRange(GameObject.Find("tuft").transform.localScale.y, 0.5f, 1.5f);
 		Assert.True(GameObject.Find("ship/smoke").particleSystem.enableEmission);
 		Assert.Equal(2.2f, GameObject.Find("impact").transform.localScale.x, 2);
-		Assert.Equal("planches", GameObject.Find("planks").renderer.material.GetTexture("_mainTex").name);
+		Assert.Equal("planches", GameObject.Find("planks").renderer.material.GetTexture("_MainTex").name);
 
 		Engine.Run(1.7f);
 		foreach (string gone in new[] { "ripple", "splash", "impact" })
