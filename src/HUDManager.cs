@@ -461,9 +461,8 @@ public class HUDManager : MonoBehaviour
 				Rect	rect = new Rect(0.99f * w - (0.98f * w), 0.03f * w + 0.05f * h, 0.98f * w, h - 0.04f * w - 0.05f * h);
 				// Matching the camera aspect to the panel keeps the map from stretching.
 				cam.aspect = 0.98f * w / (h - 0.04f * w - 0.05f * h);
-				// Mouse position has its origin at the bottom while the rect uses GUI coordinates,
-				// so the drag area is vertically mirrored.
-				if (rect.Contains(Input.mousePosition) && Input.GetMouseButton(0))
+				// Mouse position has its origin at the bottom while the rect uses GUI coordinates.
+				if (rect.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y)) && Input.GetMouseButton(0))
 				{
 					Vector3		vec = new Vector3(Input.GetAxis("Mouse X"), 0f, Input.GetAxis("Mouse Y"));
 					// Mouse motion is scaled by the visible world height per panel pixel, times

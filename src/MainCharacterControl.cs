@@ -1473,7 +1473,7 @@ public class MainCharacterControl : MonoBehaviour {
     }
 
     // Stop when hitting a ceiling
-    if (contactFlags == CollisionFlags.Above) {
+    if ((contactFlags & CollisionFlags.Above) != 0) {
       moveDirection = Vector3.zero;
     } else {
       // Compute move directions - no damping

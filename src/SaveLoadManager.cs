@@ -71,7 +71,13 @@ public class SaveLoadManager : MonoBehaviour
 		fadeScript.FadeOut ();
 		yield return new WaitForSeconds(fadeScript.fadeLength);
 
-		LoadSaveDataOnly (filePath);
+		// A missing or unreadable save loads nothing and gives the game back.
+		if (!LoadSaveDataOnly (filePath)) {
+			fadeScript.FadeIn ();
+			isLoading = false;
+			GameManager.SetGameGameState ();
+			yield break;
+		}
 
 		GameManager.SetPlayInGameState ();
 
