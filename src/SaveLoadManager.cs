@@ -72,20 +72,15 @@ public class SaveLoadManager : MonoBehaviour
 		yield return new WaitForSeconds(fadeScript.fadeLength);
 
 		// A missing or unreadable save loads nothing and gives the game back.
-		if (!LoadSaveDataOnly (filePath)) {
-			fadeScript.FadeIn ();
-			isLoading = false;
-			GameManager.SetGameGameState ();
-			yield break;
+		if (LoadSaveDataOnly (filePath)) {
+			GameManager.SetPlayInGameState ();
+
+			//Load Level
+			Application.LoadLevel (SaveData.level);
+			yield return null;
+
+			data.PostLoadUpdate ();
 		}
-
-		GameManager.SetPlayInGameState ();
-
-		//Load Level
-		Application.LoadLevel (SaveData.level);
-		yield return null;
-
-		data.PostLoadUpdate ();
 
 
 
