@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>The hero's contextual actions (job 17), and the pickups and triggers he walks into (18).</summary>
+/// <summary>The hero's contextual actions, and the pickups and triggers he walks into.</summary>
 public class ActionTests
 {
 	internal static GameObject hero;

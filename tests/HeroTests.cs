@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The hero (jobs 14 and 15) in small scenes driven by the stand-in's input, then the rules its
+/// The hero's movement and items in small scenes driven by the stand-in's input, then the rules its
 /// controller rests on.
 /// </summary>
 public class HeroTests
@@ -44,7 +44,7 @@ public class HeroTests
 		World.Press("Jump");
 	}
 
-	// Job 14 -----------------------------------------------------------------------------------
+	// Movement ---------------------------------------------------------------------------------
 
 	[Fact]
 	public void RunsWhereTheCameraLooksThenJumpsAndLands ()
@@ -172,7 +172,7 @@ public class HeroTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Job 15 -----------------------------------------------------------------------------------
+	// Items ------------------------------------------------------------------------------------
 
 	static void EndAttack ()
 	{

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The HUD (job 10), the weapon wheel (11) and the link menu (12) around a hero.</summary>
+/// <summary>The HUD, the weapon wheel and the link menu around a hero.</summary>
 public class HudTests
 {
 	// The widgets drawing the texture, e.g. "Button bo".
