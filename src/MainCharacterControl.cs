@@ -796,16 +796,16 @@ public class MainCharacterControl : MonoBehaviour {
   }     
   
   private bool SlideToRunTransition (Vector3 position) {
-    RaycastHit hit1;
+    RaycastHit hit;
     bool verticalRayResult;
     float rayLength = controller.radius + 0.1f;
     
     // Vertical ray
-    verticalRayResult = Physics.Raycast(position + transform.up * controller.radius, - transform.up, out hit1, rayLength, ~ Utils.playerMask);
+    verticalRayResult = Physics.Raycast(position + transform.up * controller.radius, - transform.up, out hit, rayLength, ~ Utils.playerMask);
     
     // Compute slider direction
     if (verticalRayResult) {
-      if (hit1.normal.y >= climbStartLimit) {
+      if (hit.normal.y >= climbStartLimit) {
         Debug.Log ("vertical raycast suggests run");
         return true;
       }
@@ -885,9 +885,9 @@ public class MainCharacterControl : MonoBehaviour {
   }
     
   private CollisionFlags CharacterMove (Vector3 direction) {
-    // Layer 16 is excluded here besides the player; either the controller or this short ray counts
+    // The water is excluded here besides the player; either the controller or this short ray counts
     // as grounded.
-    bool groundContact = Physics.Raycast (transform.position, - Vector3.up, 0.2f, ~ (Utils.playerMask | 16));
+    bool groundContact = Physics.Raycast (transform.position, - Vector3.up, 0.2f, ~ (Utils.playerMask | Utils.waterMask));
     if (controller.enabled && !controller.isGrounded && !groundContact) {
       timeInAir += Time.deltaTime;
     } else {
@@ -965,62 +965,61 @@ public class MainCharacterControl : MonoBehaviour {
     ptCenter -= direction * GetRaycastOffsetAndDistance (position, ptCenter, out rayOffsetCenter);
     ptCapsule -= direction * GetRaycastOffsetAndDistance (position, ptCapsule, out rayOffsetCapsule);
 
-    RaycastHit hitCenter;
+    RaycastHit hitTop;
     RaycastHit hitLeft;
     RaycastHit hitRight;
-    RaycastHit hitTop;
+    RaycastHit hitCenter;
 
-    // The hit variables are filled crosswise: the top ray writes hitCenter, left writes hitRight,
-    // right writes hitLeft and center writes hitTop. The checks below rely on these names, not on
-    // the ray names.
-    bool contactTop = Physics.Raycast (ptTop, direction, out hitCenter, rayOffsetTop, ~ Utils.playerMask);
+    // ptLeft lies on the right-hand side and ptRight on the left, so the left ray writes hitRight
+    // and the right ray writes hitLeft.
+    bool contactTop = Physics.Raycast (ptTop, direction, out hitTop, rayOffsetTop, ~ Utils.playerMask);
     bool contactLeft = Physics.Raycast (ptLeft, direction, out hitRight, rayOffsetLeft, ~ Utils.playerMask);
     bool contactRight = Physics.Raycast (ptRight, direction, out hitLeft, rayOffsetRight, ~ Utils.playerMask);
-    bool contactCenter = Physics.Raycast (ptCenter, direction, out hitTop, rayOffsetCenter, ~ Utils.playerMask);
+    bool contactCenter = Physics.Raycast (ptCenter, direction, out hitCenter, rayOffsetCenter, ~ Utils.playerMask);
     bool contactMotion = Physics.Raycast (ptCapsule, direction, rayOffsetCapsule, ~ Utils.playerMask);
     
     // All five rays must hit, and the four recorded hits must be tagged Climbable; the motion ray
     // only has to touch something.
     if (!(contactTop && contactLeft && contactRight && contactCenter && contactMotion &&
-          hitCenter.collider.tag == "Climbable" && hitLeft.collider.tag == "Climbable" &&
-          hitRight.collider.tag == "Climbable" && hitTop.collider.tag == "Climbable")) {
+          hitTop.collider.tag == "Climbable" && hitLeft.collider.tag == "Climbable" &&
+          hitRight.collider.tag == "Climbable" && hitCenter.collider.tag == "Climbable")) {
       Debug.Log ("Member Ray pb " + contactTop + contactRight + contactLeft + contactCenter + contactMotion);
       return false;
     }
     
     // Normal to the wall
-    Vector3 newWallNormal = - (hitLeft.normal + hitRight.normal + hitCenter.normal) / 3f;
+    Vector3 newWallNormal = - (hitLeft.normal + hitRight.normal + hitTop.normal) / 3f;
     // Normal to the contact plane
-    Vector3 files = Vector3.Cross (hitRight.point - hitLeft.point, hitCenter.point - hitLeft.point);
-    files.Normalize ();
+    Vector3 surfaceNormal = Vector3.Cross (hitRight.point - hitLeft.point, hitTop.point - hitLeft.point);
+    surfaceNormal.Normalize ();
     
     // Reference frame of the surface
-    right = Vector3.Cross (up, files);
-    up = Vector3.Cross (files, right);
+    right = Vector3.Cross (up, surfaceNormal);
+    up = Vector3.Cross (surfaceNormal, right);
 
     // POS Z = -wall normal
-    if (hitRight.normal.y < climbEndLimit || hitLeft.normal.y < climbEndLimit || hitCenter.normal.y < climbEndLimit) {
+    if (hitRight.normal.y < climbEndLimit || hitLeft.normal.y < climbEndLimit || hitTop.normal.y < climbEndLimit) {
       Debug.Log ("Pente trop negative (plafond!) " + hitLeft.normal.y + " " + climbEndLimit);
       return false;
     }
     
     float depthLeft = Mathf.Abs (Vector3.Dot (newWallNormal, hitLeft.point - hitRight.point));
-    float depthCenter = Mathf.Abs (Vector3.Dot (newWallNormal, hitCenter.point - hitLeft.point));
+    float depthTop = Mathf.Abs (Vector3.Dot (newWallNormal, hitTop.point - hitLeft.point));
     // Contact points more than maxDepthValue (0.33) apart along the wall normal mean the surface
     // is too uneven to hold.
-    if (depthLeft > maxDepthValue || depthCenter > maxDepthValue) {
-      Debug.Log ("Appuis non coplanaires: " + depthLeft + " " + depthCenter);
+    if (depthLeft > maxDepthValue || depthTop > maxDepthValue) {
+      Debug.Log ("Appuis non coplanaires: " + depthLeft + " " + depthTop);
       return false;
     }
     // A normal with y at or above climbStartLimit (0.5) is walkable ground, which belongs to the
     // run state, not climbing.
-    if (hitCenter.normal.y >= climbStartLimit || hitLeft.normal.y >= climbStartLimit || hitRight.normal.y >= climbStartLimit) {
+    if (hitTop.normal.y >= climbStartLimit || hitLeft.normal.y >= climbStartLimit || hitRight.normal.y >= climbStartLimit) {
       Debug.Log ("normal too vertical - it's a floor");
       return false;
     }
 
     // Compute final location
-    correctedNormal = - files;
+    correctedNormal = - surfaceNormal;
     Vector3 direct = new Vector3 (correctedNormal.x, 0f, correctedNormal.z);
     direct.Normalize ();
     // The capsule is placed between the two side hits, dropped by one radius and pushed off the
@@ -1031,9 +1030,9 @@ public class MainCharacterControl : MonoBehaviour {
     if (checkMoveDistance) {
       // The distance check only applies when the wall nearly faces the character (dot above 0.9);
       // more than stepValue of depth change would skip several steps at once.
-      float direction1 = Vector3.Dot (files, this.transform.forward);
-      if (direction1 > 0.9f) {
-        float depthIncrease =  Vector3.Dot (files, correctedPosition - this.transform.position);
+      float facingDot = Vector3.Dot (surfaceNormal, this.transform.forward);
+      if (facingDot > 0.9f) {
+        float depthIncrease =  Vector3.Dot (surfaceNormal, correctedPosition - this.transform.position);
         if (System.Math.Abs(depthIncrease) > stepValue) {
           Debug.Log ("Depth diff pb" + System.Math.Abs(depthIncrease));
           return false;
@@ -1045,7 +1044,7 @@ public class MainCharacterControl : MonoBehaviour {
     if (Physics.CheckCapsule (correctedPosition + Vector3.up * radius,
                               correctedPosition + Vector3.up * (height - radius),
                               radius,
-                              16)) {
+                              Utils.waterMask)) {
       return false;
     }
     if (!SafePosition (correctedPosition)) {
@@ -1119,7 +1118,7 @@ public class MainCharacterControl : MonoBehaviour {
     bool hitBefore;
     bool hitLater;
     RaycastHit hit;
-    RaycastHit hit2;
+    RaycastHit wallHit;
     Vector3 rotVector = Vector3.up;
 
     // Wall detection to ensure a good finishing
@@ -1127,11 +1126,11 @@ public class MainCharacterControl : MonoBehaviour {
     float distBeforeGap = controller.radius + marginValue + controller.height / 2f;
     hitBefore = Physics.Raycast (position + transform.up * controller.height / 2f,
                                  transform.forward,
-                                 out hit2,
+                                 out wallHit,
                                  distBeforeGap,
                                  ~ Utils.playerMask);
     if (hitBefore) {
-      rotVector = Vector3.Cross (transform.right, hit2.normal);
+      rotVector = Vector3.Cross (transform.right, wallHit.normal);
       rotVector = rotVector - Vector3.Dot (rotVector, transform.right) * transform.right;
     }
     
@@ -1417,17 +1416,17 @@ public class MainCharacterControl : MonoBehaviour {
     float speedGrapple = 50f;
 		
     Vector3 direction = climbObjectivePoint - climbStartPoint;
-    float valCoef = direction.magnitude;
+    float pullDistance = direction.magnitude;
     // Progress is distance-based: at 50 units per second a 10 unit pull takes 0.2 s. A zero
     // distance divides by zero and the clamp cannot repair a NaN.
-    float coef = (Time.time - climbStartTime) * speedGrapple / valCoef;
+    float coef = (Time.time - climbStartTime) * speedGrapple / pullDistance;
     coef = Mathf.Clamp (coef, 0f, 1f);
 		
     // Main character rotation: slerp between frame rotation start / end
     Vector3 dir = direction.normalized;
-    Vector3 rightQuat = Vector3.Cross (Vector3.up, dir);
-    Vector3 upQuat = Vector3.Cross (dir, rightQuat);
-    Quaternion dirQuaternion = Quaternion.LookRotation (dir, upQuat);
+    Vector3 right = Vector3.Cross (Vector3.up, dir);
+    Vector3 up = Vector3.Cross (dir, right);
+    Quaternion dirQuaternion = Quaternion.LookRotation (dir, up);
     meshTransform.rotation = Quaternion.Slerp (meshTransform.rotation, dirQuaternion, 1.0f);
 		
     // Character translation - lerp between start and objective position
@@ -2155,8 +2154,8 @@ public class MainCharacterControl : MonoBehaviour {
         if ((camHit - gunHit).magnitude > 0.05f) {
           weaponDistance = -1;
         } else if (item == ItemName.Grapple) {
-          Vector3 averDisplacement = shootTarget.point - eyePosition;
-          if (!CheckFinalClimbPosition (averDisplacement, - shootTarget.normal, out targetPoint, out targetNormal, false) ||
+          Vector3 positionAtHit = shootTarget.point - eyePosition;
+          if (!CheckFinalClimbPosition (positionAtHit, - shootTarget.normal, out targetPoint, out targetNormal, false) ||
               shootTarget.collider.tag != "Climbable") {
             weaponDistance = -1;
           } else {
@@ -2168,7 +2167,7 @@ public class MainCharacterControl : MonoBehaviour {
             
             // The tolerance is the distance from a capsule end to its center: half the gap length
             // combined with the radius.
-            float dist = Mathf.Sqrt (controller.height * gap * 0.5f * (controller.height * gap * 0.5f) + 2 * controller.radius * controller.radius);
+            float maxDistance = Mathf.Sqrt (controller.height * gap * 0.5f * (controller.height * gap * 0.5f) + 2 * controller.radius * controller.radius);
             bool contactAtDisplacement = Physics.CapsuleCast (bottom, top, 
                                                               controller.radius, 
                                                               displacement, out hitGrappleFinal,
@@ -2179,10 +2178,10 @@ public class MainCharacterControl : MonoBehaviour {
               Debug.DrawLine (hitGrappleFinal.point, hitGrappleFinal.point + hitGrappleFinal.normal, Color.red);
               Debug.DrawLine (targetPoint, targetPoint + targetNormal, Color.yellow);
               float distance = (hitGrappleFinal.point - (targetPoint + controller.height / 2f * Vector3.up)).magnitude;
-              Debug.Log (Time.time + " contact at " + hitGrappleFinal.point + " target " + (targetPoint + controller.height / 2f * Vector3.up) + " dist" + distance + " max " + dist);
+              Debug.Log (Time.time + " contact at " + hitGrappleFinal.point + " target " + (targetPoint + controller.height / 2f * Vector3.up) + " dist" + distance + " max " + maxDistance);
               // The capsule cast from the body to the target must stop close to the target point,
               // otherwise something lies in the path.
-              if (distance > dist) {
+              if (distance > maxDistance) {
                 weaponDistance = -1;
               }
             }
@@ -2216,8 +2215,8 @@ public class MainCharacterControl : MonoBehaviour {
       speaking = true;
     }
     if (action == Action.Look) {
-      Text speakable = actionObject.transform.parent.gameObject.GetComponent<Text> ();
-      speakable.Look ();
+      Text lookable = actionObject.transform.parent.gameObject.GetComponent<Text> ();
+      lookable.Look ();
     }
     if (action == Action.OpenDoor) {
       //Check if door has no switch key 
