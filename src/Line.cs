@@ -63,7 +63,7 @@ public class Line : MonoBehaviour {
 		// Overrides the inspector value, so each line swings at its own random rate.
 		period = Random.Range( 4f, 8f );
 		// Relies on SetLine having run before Start; otherwise length is 0.
-		line.material.mainTextureScale = new Vector2( length, 1.0f*1f );
+		line.material.mainTextureScale = new Vector2( length, 1.0f );
 	}
 	
 	// Update is called once per frame

@@ -23,12 +23,12 @@ public class MapPoint : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
-		float toUpdate = 0.0f;
+		float emissionRate = 0.0f;
 		// Emits 10 particles/s once the story holds mapName+"Map", and none otherwise.
 		if (SaveData.story.ContainsKey (mapName + "Map")) {
-			toUpdate = 10.0f;
+			emissionRate = 10.0f;
 		}
-		particles.emissionRate = toUpdate;
+		particles.emissionRate = emissionRate;
 	}
 
 	void OnTriggerEnter(Collider other){

@@ -17,9 +17,9 @@ public class WaterFallFoam : MonoBehaviour {
 
 		Debug.Log ("Water Fall volume rate : " + particlesMax + " - " + Utils.GetFullName(gameObject));
 		
-		ParticleSystem[] ps2 = GetComponentsInChildren<ParticleSystem>();
+		ParticleSystem[] particleSystems = GetComponentsInChildren<ParticleSystem>();
 		
-		foreach (ParticleSystem p in ps2) {
+		foreach (ParticleSystem p in particleSystems) {
 			p.maxParticles = particlesMax;
 			p.emissionRate = particlesMax;
 		}
