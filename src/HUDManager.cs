@@ -130,7 +130,7 @@ public class HUDManager : MonoBehaviour
 		if (item == ItemName.Arrow)
 		{
 			DrawTextureCenter(icon.x, icon.y, icon.z, arrowIcon);
-			GUI.Label(text, "" + SaveData.hero.items[2].ammo);
+			GUI.Label(text, "" + SaveData.hero.items[(int)ItemName.Arrow].ammo);
 		}
 		if (item == ItemName.Stones)
 		{
@@ -266,7 +266,7 @@ public class HUDManager : MonoBehaviour
 			float 		v = w * 0.06f;
 			float 		cx = w / 2f;
 			float 		cy = h / 2f;
-			Texture2D	lol = null;
+			Texture2D	emptySlotIcon = null;
 			
 			
 			GUI.DrawTexture(new Rect(0f, 0f, w, h), backgroundTex);
@@ -318,7 +318,7 @@ public class HUDManager : MonoBehaviour
 				}
 				else
 				{
-					GUI.Button(new Rect(cx - v / 2f + r * dirx[i], cy - v / 2f + r * diry[i], v, v), lol);
+					GUI.Button(new Rect(cx - v / 2f + r * dirx[i], cy - v / 2f + r * diry[i], v, v), emptySlotIcon);
 				}
 			}
 		}
@@ -338,7 +338,7 @@ public class HUDManager : MonoBehaviour
 			GUI.skin.toggle = GUI.skin.button;
 			// The tab before this frame's clicks, compared afterwards to play one click sound per
 			// change.
-			int	by = SaveData.menu.linkCurrentMenu;
+			int	previousMenu = SaveData.menu.linkCurrentMenu;
 			if (GUI.Toggle(new Rect(0.01f * w, 0.01f * w, 0.2f * w, 0.05f * h), (SaveData.menu.linkCurrentMenu == 0), local.GetLine("linkMissions")))
 			{
 				SaveData.menu.linkCurrentMenu = 0;
@@ -351,7 +351,7 @@ public class HUDManager : MonoBehaviour
 			{
 				SaveData.menu.linkCurrentMenu = 2;
 			}
-			if (SaveData.menu.linkCurrentMenu != by)
+			if (SaveData.menu.linkCurrentMenu != previousMenu)
 			{
 				Instantiate(clickSound);
 			}

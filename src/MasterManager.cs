@@ -126,8 +126,8 @@ public class MasterManager : MonoBehaviour
 			SaveData.hero.EnableItem(ItemName.Stones);
 			SaveData.hero.EnableItem(ItemName.Grapple);
 
-			SaveData.hero.items [2].ammo = 200;
-			SaveData.hero.items [4].range = 1000;
+			SaveData.hero.items [(int)ItemName.Arrow].ammo = 200;
+			SaveData.hero.items [(int)ItemName.Grapple].range = 1000;
 			SaveData.controls.primary = ItemName.Bo;
 
 			NotificationManager.Get().AddNotif(globalLocalization.GetLine("godMode"));
