@@ -43,7 +43,7 @@ public class MenuManager : MonoBehaviour
 	private MenuState entryPoint;
 	private Localization localization;
 
-	// Workshop
+	// Save slots
 	private int nbSlots = 5;
 	private List<SaveDisplayData> saves = new List<SaveDisplayData>();
 	private string saveExtension = ".sav";
@@ -194,51 +194,51 @@ public class MenuManager : MonoBehaviour
 		if (localization == null)
 			return;
 
-		float left = 0.4f;
-		float label = 0.05f;
+		float buttonWidth = 0.4f;
+		float buttonHeight = 0.05f;
 		float marge = 0.07f;
 
 		if (state == MenuState.Main) {
-			if (GUI.Button (new Rect ((0.5f - left/2) * w, 0.5f * h, left * w, label * h), localization.GetLine ("play"))) {
+			if (GUI.Button (new Rect ((0.5f - buttonWidth/2) * w, 0.5f * h, buttonWidth * w, buttonHeight * h), localization.GetLine ("play"))) {
 					QuitMenu ();
 					SaveData.Clear ();
 					SaveLoadManager.Get().LoadLevel("thiefGuild");
 			}
-			if (GUI.Button (new Rect ((0.5f - left/2) * w, (0.5f+marge) * h, left * w, label * h), localization.GetLine ("load"))) {
+			if (GUI.Button (new Rect ((0.5f - buttonWidth/2) * w, (0.5f+marge) * h, buttonWidth * w, buttonHeight * h), localization.GetLine ("load"))) {
 					ReadSaves ();
 					state = MenuState.Load;
 					entryPoint = MenuState.Main;
 			}
-			if (GUI.Button (new Rect ((0.5f - left/2) * w, (0.5f+marge*2) * h,left * w, label * h), localization.GetLine ("options"))) {
+			if (GUI.Button (new Rect ((0.5f - buttonWidth/2) * w, (0.5f+marge*2) * h,buttonWidth * w, buttonHeight * h), localization.GetLine ("options"))) {
 					state = MenuState.Options;
 					entryPoint = MenuState.Main;
 			}
-			if (GUI.Button (new Rect ((0.5f - left/2) * w, (0.5f+marge*3) * h, left * w, label * h), localization.GetLine ("credits"))) {
+			if (GUI.Button (new Rect ((0.5f - buttonWidth/2) * w, (0.5f+marge*3) * h, buttonWidth * w, buttonHeight * h), localization.GetLine ("credits"))) {
 					QuitMenu ();
 					SaveLoadManager.Get().LoadLevel("credits");
 			}
-			if (GUI.Button (new Rect ((0.5f - left/2) * w, (0.5f+marge*4) * h, left * w, label * h), localization.GetLine ("giveFeedback"))) {
+			if (GUI.Button (new Rect ((0.5f - buttonWidth/2) * w, (0.5f+marge*4) * h, buttonWidth * w, buttonHeight * h), localization.GetLine ("giveFeedback"))) {
 			
 				Application.OpenURL("http://home.studio.example/p/loading.html");
 
 			}
-			if (GUI.Button (new Rect ((0.5f - left/2) * w, (0.5f+marge*5) * h, left * w, label * h), localization.GetLine ("quit"))) {
+			if (GUI.Button (new Rect ((0.5f - buttonWidth/2) * w, (0.5f+marge*5) * h, buttonWidth * w, buttonHeight * h), localization.GetLine ("quit"))) {
 					Application.Quit ();
 			}
 		} else if (state == MenuState.InGame) {
-			if (GUI.Button (new Rect ((0.5f - left/2) * w, 0.5f * h, left * w,label * h), localization.GetLine ("backToGame"))) {
+			if (GUI.Button (new Rect ((0.5f - buttonWidth/2) * w, 0.5f * h, buttonWidth * w,buttonHeight * h), localization.GetLine ("backToGame"))) {
 					QuitMenu ();
 			}
-			if (GUI.Button (new Rect ((0.5f - left/2) * w, (0.5f+marge) * h, left * w, label * h), localization.GetLine ("load"))) {
+			if (GUI.Button (new Rect ((0.5f - buttonWidth/2) * w, (0.5f+marge) * h, buttonWidth * w, buttonHeight * h), localization.GetLine ("load"))) {
 					ReadSaves ();
 					state = MenuState.Load;
 					entryPoint = MenuState.InGame;
 			}
-			if (GUI.Button (new Rect ((0.5f - left/2) * w, (0.5f+marge*2) * h, left * w, label * h), localization.GetLine ("options"))) {
+			if (GUI.Button (new Rect ((0.5f - buttonWidth/2) * w, (0.5f+marge*2) * h, buttonWidth * w, buttonHeight * h), localization.GetLine ("options"))) {
 					state = MenuState.Options;
 					entryPoint = MenuState.InGame;
 			}
-			if (GUI.Button (new Rect ((0.5f - left/2) * w, (0.5f+marge*3) * h, left * w, label * h), localization.GetLine ("quit"))) {
+			if (GUI.Button (new Rect ((0.5f - buttonWidth/2) * w, (0.5f+marge*3) * h, buttonWidth * w, buttonHeight * h), localization.GetLine ("quit"))) {
 					Application.Quit ();
 			}
 		} else if (state == MenuState.Options) {
@@ -246,25 +246,25 @@ public class MenuManager : MonoBehaviour
 			
 
 
-			if (GUI.Toggle (new Rect ((0.5f - left/2) * w, (0.5f+marge) * h, left * w, label * h), PlayerPrefs.GetInt ("Language") == 0, localization.GetLine ("french"), GUI.skin.GetStyle ("Button"))) {
+			if (GUI.Toggle (new Rect ((0.5f - buttonWidth/2) * w, (0.5f+marge) * h, buttonWidth * w, buttonHeight * h), PlayerPrefs.GetInt ("Language") == 0, localization.GetLine ("french"), GUI.skin.GetStyle ("Button"))) {
 				PlayerPrefs.SetInt ("Language", 0);
 				PlayerPrefs.Save ();
 
 			}
 
-			if (GUI.Toggle (new Rect ((0.5f - left/2) * w, (0.5f) * h, left * w, label * h), PlayerPrefs.GetInt ("Language") == 1, localization.GetLine ("english"), GUI.skin.GetStyle ("Button"))) {
+			if (GUI.Toggle (new Rect ((0.5f - buttonWidth/2) * w, (0.5f) * h, buttonWidth * w, buttonHeight * h), PlayerPrefs.GetInt ("Language") == 1, localization.GetLine ("english"), GUI.skin.GetStyle ("Button"))) {
 				PlayerPrefs.SetInt ("Language", 1);
 				PlayerPrefs.Save ();
 
 			}
-			GUI.DrawTexture (new Rect ((0.5f - left/2) * w, (0.5f) * h, label * h * 1.5f,label * h), us);
-			GUI.DrawTexture (new Rect ((0.5f + left/2) * w - label * h * 1.5f, (0.5f) * h, label * h * 1.5f,label * h), uk);
+			GUI.DrawTexture (new Rect ((0.5f - buttonWidth/2) * w, (0.5f) * h, buttonHeight * h * 1.5f,buttonHeight * h), us);
+			GUI.DrawTexture (new Rect ((0.5f + buttonWidth/2) * w - buttonHeight * h * 1.5f, (0.5f) * h, buttonHeight * h * 1.5f,buttonHeight * h), uk);
 
-			GUI.DrawTexture (new Rect ((0.5f - left/2) * w, (0.5f+marge) * h, label * h * 1.5f,label * h), france);
+			GUI.DrawTexture (new Rect ((0.5f - buttonWidth/2) * w, (0.5f+marge) * h, buttonHeight * h * 1.5f,buttonHeight * h), france);
 			
 			
 			
-			if (GUI.Button (new Rect ((0.5f - left/2) * w, (0.5f+marge*2) * h, left * w, label * h), localization.GetLine ("back"))) {
+			if (GUI.Button (new Rect ((0.5f - buttonWidth/2) * w, (0.5f+marge*2) * h, buttonWidth * w, buttonHeight * h), localization.GetLine ("back"))) {
 				state = entryPoint;
 			}
 		} else if (state == MenuState.Load) {
@@ -272,7 +272,7 @@ public class MenuManager : MonoBehaviour
 			for (int i=0 ; i<nbSlots ; i++)
 			{
 
-				if (GUI.Button (new Rect ((0.5f - left/2) * w, (0.5f+marge*i) * h, left * w, label * h), GetSaveName(saves[i])))
+				if (GUI.Button (new Rect ((0.5f - buttonWidth/2) * w, (0.5f+marge*i) * h, buttonWidth * w, buttonHeight * h), GetSaveName(saves[i])))
 				{
 					if(!saves[i].empty)
 					{
@@ -285,7 +285,7 @@ public class MenuManager : MonoBehaviour
 				}
 			}
 
-			if (GUI.Button (new Rect ((0.5f - left/2) * w, (0.5f+marge*(nbSlots+1)) * h, left * w, label * h), localization.GetLine ("back")))
+			if (GUI.Button (new Rect ((0.5f - buttonWidth/2) * w, (0.5f+marge*(nbSlots+1)) * h, buttonWidth * w, buttonHeight * h), localization.GetLine ("back")))
 			{
 				state = entryPoint;
 			}
@@ -294,7 +294,7 @@ public class MenuManager : MonoBehaviour
 		{
 			for(int i=0 ; i<nbSlots ; i++)
 			{
-				if(GUI.Button (new Rect ((0.5f - left/2) * w, (0.5f+marge*i) * h, left * w, label * h), GetSaveName(saves[i])))
+				if(GUI.Button (new Rect ((0.5f - buttonWidth/2) * w, (0.5f+marge*i) * h, buttonWidth * w, buttonHeight * h), GetSaveName(saves[i])))
 				{
 					Debug.Log("Save " + i);
 					
@@ -305,7 +305,7 @@ public class MenuManager : MonoBehaviour
 				}
 			}
 			
-			if (GUI.Button (new Rect ((0.5f - left/2) * w, (0.5f+marge*(nbSlots+1)) * h,left * w, label * h), localization.GetLine ("back")))
+			if (GUI.Button (new Rect ((0.5f - buttonWidth/2) * w, (0.5f+marge*(nbSlots+1)) * h,buttonWidth * w, buttonHeight * h), localization.GetLine ("back")))
 			{
 				QuitMenu();
 			}
