@@ -79,10 +79,10 @@ public class LevelEditorManager : MonoBehaviour {
 
 		List<GameObject>	deleteList = new List<GameObject>();
 		List<Transform>		collidersList = new List<Transform>();
-		GameObject			genObj = GameObject.Find(g.name + "Generated");
-		DestroyImmediate(genObj);
+		GameObject			previousGenObject = GameObject.Find(g.name + "Generated");
+		DestroyImmediate(previousGenObject);
 		GameObject			genObject = new GameObject(g.name + "Generated");
-		GameObject			genCollObjject = new GameObject(g.name + "Colliders");
+		GameObject			genCollObject = new GameObject(g.name + "Colliders");
 		nb = 0;
 		foreach (Transform child in g.transform)
 		{
@@ -126,7 +126,7 @@ public class LevelEditorManager : MonoBehaviour {
 		// Colliders are reparented after the loop for the same reason.
 		foreach (Transform coll in collidersList)
 		{
-			coll.parent = genCollObjject.transform;
+			coll.parent = genCollObject.transform;
 		}
 
 		foreach (GameObject del in deleteList)

@@ -26,9 +26,7 @@ public class SaveLoadManager : MonoBehaviour
 		if (go == null)
 			go = (GameObject)Instantiate (Resources.Load ("Prefabs/Utils/Managers/saveLoadManager"));
 		
-		SaveLoadManager result = go.GetComponent<SaveLoadManager> ();
-		
-		return result;
+		return go.GetComponent<SaveLoadManager> ();
 	}
 
 	public void Save()

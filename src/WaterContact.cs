@@ -26,7 +26,7 @@ public class WaterContact : MonoBehaviour {
 	float timeSinceDry = 100f;
 	float dropletDuration = 20f;		// Duration of droplets
 
-	// Values given by One.
+	// Values given by Hero.
 	public void SetParams( bool walk, bool jump, Vector3 direction, float magnitude ) {
 		isWalking = walk;
 		isJumping = jump;
@@ -34,7 +34,7 @@ public class WaterContact : MonoBehaviour {
 		inputMagnitude = magnitude;
 	}
 	
-	// One specifies that One is on the ground.
+	// Hero specifies that it is on the ground.
 	public void ReinitDryTime () {
 		// Setting 100 again stops the droplets at once, since 100/20 clamps to 1.
 		timeSinceDry = 100f;
