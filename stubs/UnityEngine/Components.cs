@@ -56,23 +56,10 @@ namespace UnityEngine
 	public class Shader : Object
 	{
 		static Dictionary<string, int> propertyIds = new Dictionary<string, int>();
-		static Dictionary<string, Shader> found = new Dictionary<string, Shader>();
 		static Dictionary<int, Color> globalColors = new Dictionary<int, Color>();
 
 		public Shader()
 		{
-		}
-
-		// There are no shader files here: any name answers a shader of that name (the same one each time).
-		public static Shader Find(string name)
-		{
-			Shader shader;
-			if (!found.TryGetValue(name, out shader) || shader == null) {
-				shader = new Shader();
-				shader.name = name;
-				found[name] = shader;
-			}
-			return shader;
 		}
 
 		// A stable id per property name.
@@ -91,15 +78,6 @@ namespace UnityEngine
 			globalColors[nameID] = color;
 		}
 
-		// Read-back for tests: the global color set under a property name (black when never set).
-		internal static Color GetGlobalColor(string name)
-		{
-			Color color;
-			if (globalColors.TryGetValue(PropertyToID(name), out color))
-				return color;
-			return new Color(0f, 0f, 0f, 0f);
-		}
-
 		internal static void ResetGlobals()
 		{
 			globalColors.Clear();
@@ -108,8 +86,6 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		public Shader shader;
-
 		// Property values by kind and name, e.g. "color _Color" or "offset _MainTex".
 		Dictionary<string, object> values = new Dictionary<string, object>();
 
@@ -120,19 +96,11 @@ namespace UnityEngine
 		{
 		}
 
-		public Material(Shader shader)
-		{
-			this.shader = shader;
-			if (shader != null)
-				name = shader.name;
-		}
-
 		public Material(Material source)
 		{
 			if (source == null)
 				return;
 			name = source.name;
-			shader = source.shader;
 			values = new Dictionary<string, object>(source.values);
 		}
 
@@ -180,19 +148,8 @@ namespace UnityEngine
 	{
 		public Vector3[] vertices = new Vector3[0];
 
-		// The mesh filter this mesh is the instance of (see MeshFilter.mesh).
-		internal MeshFilter instanceOwner;
-
 		public Mesh()
 		{
-		}
-
-		internal Mesh(Mesh source)
-		{
-			if (source == null)
-				return;
-			name = source.name;
-			vertices = (Vector3[])source.vertices.Clone();
 		}
 	}
 
@@ -338,8 +295,6 @@ namespace UnityEngine
 	public class Light : Behaviour
 	{
 		public float intensity = 1f;
-		public Color color = new Color(1f, 1f, 1f, 1f);
-		public float range = 10f;
 	}
 
 	public sealed class RenderSettings
@@ -470,8 +425,7 @@ namespace UnityEngine
 			}
 		}
 
-		// The name of the clip last played (null if none), and how many times Play succeeded.
-		internal string playedClip { get { return S.played; } }
+		// How many times Play succeeded.
 		internal int playCount { get { return S.playCount; } }
 
 		public void AddClip(AnimationClip clip, string newName)
@@ -494,10 +448,6 @@ namespace UnityEngine
 				}
 				return state;
 			}
-		}
-
-		public bool isPlaying {
-			get { return S.playing; }
 		}
 
 		public bool IsPlaying(string name)
@@ -567,11 +517,6 @@ namespace UnityEngine
 			playing = true;
 			started = Time.realtimeSinceStartup;
 			playCount++;
-		}
-
-		public void Stop()
-		{
-			playing = false;
 		}
 	}
 
@@ -652,13 +597,7 @@ namespace UnityEngine
 			}
 		}
 
-		internal int vertexCount { get { return S.positions.Length; } }
-		internal Vector3[] positions { get { return (Vector3[])S.positions.Clone(); } }
-		internal Vector3 GetPosition(int index) { return S.positions[index]; }
 		internal float startWidth { get { return S.startWidth; } }
-		internal float endWidth { get { return S.endWidth; } }
-		internal Color startColor { get { return S.startColor; } }
-		internal Color endColor { get { return S.endColor; } }
 
 		// Keeps the positions that still fit; new ones are zero.
 		public void SetVertexCount(int count)
@@ -695,24 +634,5 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh;
-
-		// This filter's own mesh: the first read copies sharedMesh (or makes a new one) and keeps it.
-		public Mesh mesh {
-			get {
-				if (sharedMesh == null || !ReferenceEquals(sharedMesh.instanceOwner, this)) {
-					Mesh m = sharedMesh != null ? new Mesh(sharedMesh) : new Mesh();
-					if (sharedMesh != null)
-						m.name = sharedMesh.name + " Instance";
-					m.instanceOwner = this;
-					sharedMesh = m;
-				}
-				return sharedMesh;
-			}
-			set {
-				sharedMesh = value;
-				if (value != null)
-					value.instanceOwner = this;
-			}
-		}
 	}
 }

@@ -115,10 +115,6 @@ namespace UnityEngine
 		public TextAnchor alignment = TextAnchor.UpperLeft;
 		public GUIStyleState normal = new GUIStyleState();
 
-		public GUIStyle()
-		{
-		}
-
 		public GUIStyle(GUIStyle other)
 		{
 			if (other == null)
@@ -268,19 +264,7 @@ namespace UnityEngine
 			return TakeClick(position);
 		}
 
-		public static bool Button(Rect position, string text, GUIStyle style)
-		{
-			Record(Kind.Button, position, text, false, false);
-			return TakeClick(position);
-		}
-
 		public static bool Button(Rect position, Texture image)
-		{
-			Record(Kind.Button, position, TextureName(image), true, false);
-			return TakeClick(position);
-		}
-
-		public static bool Button(Rect position, Texture image, GUIStyle style)
 		{
 			Record(Kind.Button, position, TextureName(image), true, false);
 			return TakeClick(position);
@@ -454,8 +438,8 @@ namespace UnityEngine
 
 	public class Screen
 	{
-		static int screenWidth = 1280;
-		static int screenHeight = 720;
+		const int screenWidth = 1280;
+		const int screenHeight = 720;
 
 		public static bool lockCursor;
 		public static bool showCursor = true;
@@ -470,16 +454,8 @@ namespace UnityEngine
 			get { return screenHeight; }
 		}
 
-		internal static void SetSize(int w, int h)
-		{
-			screenWidth = w;
-			screenHeight = h;
-		}
-
 		internal static void ResetState()
 		{
-			screenWidth = 1280;
-			screenHeight = 720;
 			lockCursor = false;
 			showCursor = true;
 		}

@@ -43,21 +43,13 @@ namespace UnityEngine
 
 	public class ControllerColliderHit
 	{
-		internal CharacterController m_Controller;
 		internal Collider m_Collider;
 		internal Vector3 m_Point;
 		internal Vector3 m_Normal;
-		internal Vector3 m_MoveDirection;
-		internal float m_MoveLength;
 
-		public CharacterController controller { get { return m_Controller; } }
-		public Collider collider { get { return m_Collider; } }
 		public GameObject gameObject { get { return m_Collider != null ? m_Collider.gameObject : null; } }
-		public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
 		public Vector3 point { get { return m_Point; } }
 		public Vector3 normal { get { return m_Normal; } }
-		public Vector3 moveDirection { get { return m_MoveDirection; } }
-		public float moveLength { get { return m_MoveLength; } }
 	}
 
 	// Only passed to OnCollisionEnter; nothing here raises collisions (no rigid bodies).
@@ -158,10 +150,8 @@ namespace UnityEngine
 		public float stepOffset = 0.3f;
 
 		bool m_IsGrounded;
-		Vector3 m_Velocity;
 
 		public bool isGrounded { get { return m_IsGrounded; } }
-		public Vector3 velocity { get { return m_Velocity; } }
 
 		// Gap kept between the capsule and what it touches after a move.
 		const float Skin = 0.002f;
@@ -246,8 +236,6 @@ namespace UnityEngine
 
 			transform.position = result.position;
 			m_IsGrounded = result.grounded;
-			float dt = Time.deltaTime;
-			m_Velocity = dt > 0f ? (result.position - start) / dt : Vector3.zero;
 
 			foreach (ControllerColliderHit hit in result.hits)
 				gameObject.SendMessage("OnControllerColliderHit", hit, SendMessageOptions.DontRequireReceiver);
@@ -291,8 +279,6 @@ namespace UnityEngine
 
 			// Horizontal part.
 			Vector3 rem = new Vector3(motion.x, 0f, motion.z);
-			Vector3 sideDir = rem.magnitude > 0f ? rem.normalized : Vector3.zero;
-			float travelled = 0f;
 			for (int iter = 0; iter < 4; iter++) {
 				float len = rem.magnitude;
 				if (len < 1e-6f)
@@ -300,12 +286,10 @@ namespace UnityEngine
 				Vector3 dir = rem / len;
 				if (!Sweep(obstacles, pos, dir, len, out t, out index, out point, out normal)) {
 					pos += rem;
-					travelled += len;
 					break;
 				}
 				pos += dir * t;
-				travelled += t;
-				AddHit(r.hits, obstacles[index].collider, point, normal, sideDir, travelled);
+				AddHit(r.hits, obstacles[index].collider, point, normal);
 				rem = dir * (len - t);
 				if (Walkable(normal)) {
 					// A walkable slope: go on along it, keeping the horizontal motion.
@@ -329,7 +313,7 @@ namespace UnityEngine
 				if (Sweep(obstacles, pos, Vector3.up, motion.y, out t, out index, out point, out normal)) {
 					pos += Vector3.up * t;
 					r.flags |= CollisionFlags.Above;
-					AddHit(r.hits, obstacles[index].collider, point, normal, Vector3.up, t);
+					AddHit(r.hits, obstacles[index].collider, point, normal);
 				} else {
 					pos += Vector3.up * motion.y;
 				}
@@ -344,7 +328,7 @@ namespace UnityEngine
 					r.grounded = true;
 					r.groundFaceNormal = obstacles[index].shape.FaceNormal(point, normal);
 					r.groundPoint = point;
-					AddHit(r.hits, obstacles[index].collider, point, normal, Vector3.down, t);
+					AddHit(r.hits, obstacles[index].collider, point, normal);
 				} else {
 					pos += Vector3.down * want;
 					r.grounded = false;
@@ -354,15 +338,12 @@ namespace UnityEngine
 			return r;
 		}
 
-		void AddHit(List<ControllerColliderHit> hits, Collider c, Vector3 point, Vector3 normal, Vector3 dir, float length)
+		void AddHit(List<ControllerColliderHit> hits, Collider c, Vector3 point, Vector3 normal)
 		{
 			ControllerColliderHit hit = new ControllerColliderHit();
-			hit.m_Controller = this;
 			hit.m_Collider = c;
 			hit.m_Point = point;
 			hit.m_Normal = normal;
-			hit.m_MoveDirection = dir;
-			hit.m_MoveLength = length;
 			hits.Add(hit);
 		}
 
@@ -484,12 +465,6 @@ namespace UnityEngine
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
 			return RaycastNearest(origin, direction, distance, layerMask, out hitInfo);
-		}
-
-		public static bool Raycast(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit hit;
-			return RaycastNearest(ray.origin, ray.direction, distance, layerMask, out hit);
 		}
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
