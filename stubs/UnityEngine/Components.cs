@@ -56,7 +56,6 @@ namespace UnityEngine
 	public class Shader : Object
 	{
 		static Dictionary<string, int> propertyIds = new Dictionary<string, int>();
-		static Dictionary<int, Color> globalColors = new Dictionary<int, Color>();
 
 		public Shader()
 		{
@@ -73,15 +72,8 @@ namespace UnityEngine
 			return id;
 		}
 
-		public static void SetGlobalColor(int nameID, Color color)
-		{
-			globalColors[nameID] = color;
-		}
-
-		internal static void ResetGlobals()
-		{
-			globalColors.Clear();
-		}
+		// Shader globals serve drawing, and nothing draws here.
+		public static void SetGlobalColor(int nameID, Color color) {}
 	}
 
 	public class Material : Object
@@ -307,12 +299,11 @@ namespace UnityEngine
 			ResetState();
 		}
 
-		// Also clears the shader globals and the gizmo color (static render state owned by this file).
+		// Also resets the gizmo color (static render state owned by this file).
 		internal static void ResetState()
 		{
 			ambientLight = new Color(0.2f, 0.2f, 0.2f, 1f);
 			skybox = null;
-			Shader.ResetGlobals();
 			Gizmos.color = new Color(1f, 1f, 1f, 1f);
 		}
 	}
@@ -567,68 +558,20 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
+		// Only the start width is kept, for the tests to read; points and colours serve drawing,
+		// and nothing draws here.
+		internal float startWidth = 1f;
 
-		sealed class Store
-		{
-			public LineRenderer owner;
-			public Vector3[] positions = new Vector3[0];
-			public float startWidth = 1f, endWidth = 1f;
-			public Color startColor = new Color(1f, 1f, 1f, 1f), endColor = new Color(1f, 1f, 1f, 1f);
-		}
+		public void SetVertexCount(int count) {}
 
-		Store store;
-
-		// Kept per component: a clone copies the line instead of sharing it.
-		Store S {
-			get {
-				if (store == null || !ReferenceEquals(store.owner, this)) {
-					Store s = new Store();
-					s.owner = this;
-					if (store != null) {
-						s.positions = (Vector3[])store.positions.Clone();
-						s.startWidth = store.startWidth;
-						s.endWidth = store.endWidth;
-						s.startColor = store.startColor;
-						s.endColor = store.endColor;
-					}
-					store = s;
-				}
-				return store;
-			}
-		}
-
-		internal float startWidth { get { return S.startWidth; } }
-
-		// Keeps the positions that still fit; new ones are zero.
-		public void SetVertexCount(int count)
-		{
-			if (count < 0)
-				count = 0;
-			Vector3[] p = new Vector3[count];
-			Vector3[] old = S.positions;
-			System.Array.Copy(old, p, System.Math.Min(old.Length, count));
-			S.positions = p;
-		}
-
-		// An index outside the vertex count is ignored (the engine only logs it).
-		public void SetPosition(int index, Vector3 position)
-		{
-			if (index < 0 || index >= S.positions.Length)
-				return;
-			S.positions[index] = position;
-		}
+		public void SetPosition(int index, Vector3 position) {}
 
 		public void SetWidth(float start, float end)
 		{
-			S.startWidth = start;
-			S.endWidth = end;
+			startWidth = start;
 		}
 
-		public void SetColors(Color start, Color end)
-		{
-			S.startColor = start;
-			S.endColor = end;
-		}
+		public void SetColors(Color start, Color end) {}
 	}
 
 	public class MeshFilter : Component
